@@ -1,0 +1,23 @@
+using ZalleLor;
+using ZalleLor.Input.Buttons;
+
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Media;
+
+namespace ElementalGame
+{
+    /// <summary>
+    /// Screen that leaves the menu to the base class constructor.
+    /// </summary>
+    public class ControlsSetup : GameScreen
+    {
+        public ControlsSetup() : base(){
+        }
+    }
+
+}
