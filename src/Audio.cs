@@ -19,7 +19,7 @@ namespace ElementalGame
     {
         private static AudioEngine audioEngine;
         private static WaveBank waveBank;
-        private static SoundBank soundBank;
+        internal static SoundBank soundBank;
         private static XmlNode orchestration;
         private static Stopwatch metranome;
         private static List<Cue> music;

@@ -351,10 +351,9 @@ namespace ElementalGame
                 else
                     player.hitWhere.Add(Player.HitWhere.RIGHT);
 
-                // A matching shield, or fire with no shield, turns the particle into mana and
-                // consumes it instead of dealing damage.
-                if ((player.activeShield == Player.ShieldType.OFF && particle.particleType == Particle.ParticleType.Fire) ||
-                    (player.activeShield == Player.ShieldType.WATER_SHIELD && particle.particleType == Particle.ParticleType.Water) ||
+                // A matching shield turns the particle into mana and consumes it instead of dealing
+                // damage.
+                if ((player.activeShield == Player.ShieldType.WATER_SHIELD && particle.particleType == Particle.ParticleType.Water) ||
                     (player.activeShield == Player.ShieldType.WIND_SHIELD && particle.particleType == Particle.ParticleType.Air))
                 {
                     player.ChangeManna(1 * particle.mass.scale);

@@ -1,5 +1,4 @@
 using ZalleLor;
-using ZalleLor.Input.Buttons;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;

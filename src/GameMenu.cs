@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using ZalleLor;
-using ZalleLor.Input.Buttons;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;

@@ -162,7 +162,7 @@ namespace ElementalGame
         public void UpdateRumble()        
         {
             // Keyboard and mouse players have no gamepad, so vibration is never touched for them.
-            if (playerController.playerControllerType == GameController.ControllerType.MOUSE_KEYBOARD) return;
+            if (playerController.playerControllerType == GameController.ControllerType.PC_ONLY) return;
 
             // Dead players get both motors forced to zero every frame, and the event list is not
             // processed.
@@ -216,7 +216,7 @@ namespace ElementalGame
         {
             // Events are never recorded while rumble is disabled, so no later subtraction depends
             // on them.
-            if (playerController.playerControllerType == GameController.ControllerType.MOUSE_KEYBOARD || rumbleEnabled == false) return;
+            if (playerController.playerControllerType == GameController.ControllerType.PC_ONLY || rumbleEnabled == false) return;
 
             // No more than five events can be active at once. Further requests are dropped, not
             // queued, so a burst of hits will not stack beyond five.

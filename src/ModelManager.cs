@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using System.Xml;
 
-using ZalleLor.MaxMinSoft;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
