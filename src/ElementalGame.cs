@@ -299,7 +299,7 @@ namespace ElementalGame {
             if (gameState == GameState.GAME_MODE) {
                 gameFlow.Update((float)gameTime.ElapsedGameTime.TotalSeconds);
             }
-            else if (gameState != GameState.TITLE_SCREEN && gameState != GameState.EXIT) {
+            else if (gameState != GameState.NOT_SUPPORTED && gameState != GameState.TITLE_SCREEN && gameState != GameState.EXIT) {
                 // Check for new player added without Input Change.
                 CheckForControllers();
             }
@@ -520,6 +520,7 @@ namespace ElementalGame {
                         GameController.ControllerType.PC_AND_XBOX, PlayerIndex.One, clientHeight, clientWidth);
                 }
                 else if (gameFlow.objectLibrary.humans[0].playerController.playerControllerType == GameController.ControllerType.NONE) {
+                    TOTAL_PLAYERS++;
                     ResetViewports((TOTAL_PLAYERS));
                     gameFlow.objectLibrary.humans[0].playerController = new GameController(
                         GameController.ControllerType.PC_ONLY, PlayerIndex.One, clientHeight, clientWidth);

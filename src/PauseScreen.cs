@@ -68,11 +68,11 @@ namespace ElementalGame
             else
                 (((GameMenuOption)playerPauseMenu.GetMenuElement(5))).SetCurrentIndex(1);
 
-            // singleLightSource true selects index 0, which is labelled "2".
+            // singleLightSource true selects index 1, which is labelled "1".
             if (ElementalGame.singleLightSource)
-                (((GameMenuOption)playerPauseMenu.GetMenuElement(6))).SetCurrentIndex(0);
-            else
                 (((GameMenuOption)playerPauseMenu.GetMenuElement(6))).SetCurrentIndex(1);
+            else
+                (((GameMenuOption)playerPauseMenu.GetMenuElement(6))).SetCurrentIndex(0);
 
             if (ElementalGame.music)
                 (((GameMenuOption)playerPauseMenu.GetMenuElement(7))).SetCurrentIndex(0);
