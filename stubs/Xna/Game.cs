@@ -26,11 +26,11 @@ namespace Microsoft.Xna.Framework
         internal GraphicsDeviceManager graphics;
 
         /// <summary>
-        /// The client area follows the back buffer, as a windowed XNA game's does.
+        /// The client area follows the applied back buffer, as a windowed XNA game's does.
         /// </summary>
         public Rectangle ClientBounds
         {
-            get { return new Rectangle(0, 0, graphics.PreferredBackBufferWidth, graphics.PreferredBackBufferHeight); }
+            get { return new Rectangle(0, 0, graphics.GraphicsDevice.backBufferWidth, graphics.GraphicsDevice.backBufferHeight); }
         }
     }
 

@@ -113,8 +113,12 @@ namespace Microsoft.Xna.Framework.Graphics
         public VertexDeclaration VertexDeclaration { get; set; }
         public IndexBuffer Indices { get; set; }
 
+        internal int backBufferWidth, backBufferHeight;
+
         internal void ResetBackBuffer(int width, int height)
         {
+            backBufferWidth = width;
+            backBufferHeight = height;
             Viewport = new Viewport { X = 0, Y = 0, Width = width, Height = height, MinDepth = 0, MaxDepth = 1 };
         }
 
