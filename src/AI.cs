@@ -159,10 +159,9 @@ namespace ElementalGame
             Vector3 direct = new Vector3(this.mass.normalVector.X, 0, this.mass.normalVector.Z);
             direct.Normalize();
 
-            // The Y of the cross product gives which side the target lies on. The 0.2 threshold
-            // rather than 0 biases near-aligned and behind cases to LEFT.
+            // The Y of the cross product gives which side the target lies on.
             Vector3 compare = Vector3.Cross(target, direct);
-            if (compare.Y < 0.2)
+            if (compare.Y < 0)
                 return TurnDirection.LEFT;
             return TurnDirection.RIGHT;
         }
@@ -181,14 +180,14 @@ namespace ElementalGame
             else
             {
                 // Turn side is chosen once and kept until some state resets it to NOT_SET. This
-                // stops the bot flipping sides around the 0.2 threshold while it rotates.
+                // stops the bot flipping sides while it rotates.
                 if (this.turnDirection == TurnDirection.NOT_SET)
                     this.turnDirection = this.DirectionToOrientation(direction);
 
                 if (this.turnDirection == TurnDirection.LEFT)
-                    this.controllerInput.playerRotation.X = 0.05f;
-                else
                     this.controllerInput.playerRotation.X = -0.05f;
+                else
+                    this.controllerInput.playerRotation.X = 0.05f;
             }
         }
 

@@ -506,9 +506,7 @@ namespace ElementalGame
 					objectLibrary.humans[i].StopAllSoundsAndRumble();
 				}
 			
-				// The bot loop is bounded by numberOfBots rather than bots.Count, so bots must
-				// hold at least numberOfBots entries.
-				for(int i = 0; i < numberOfBots; i++)
+				for(int i = 0; i < objectLibrary.bots.Count; i++)
 				{				
 				if(objectLibrary.bots[i] != null)
 					objectLibrary.bots[i].StopAllSounds();
