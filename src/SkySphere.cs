@@ -49,12 +49,6 @@ namespace ElementalGame
         private Matrix _matrix = new Matrix();      // our matrix for our position and orientation
         #endregion
 
-        /// <summary>
-        /// The texture asset named by the level's sky element, kept so the level can be told
-        /// apart; null until a level with a sky has loaded.
-        /// </summary>
-        public string skyTextureName;
-
         private BoundingSphere _boundingSphere;     // the sphere as last drawn
         private string _objectModelName = SKY_MODEL;
 
@@ -148,8 +142,7 @@ namespace ElementalGame
         {
             if (node.Name == "sky")
             {
-                skyTextureName = node.Attributes["texture"].Value;
-                skyTexture = content.Load<Texture2D>(skyTextureName);
+                skyTexture = content.Load<Texture2D>(node.Attributes["texture"].Value);
 
                 // Index 0 is the sky colour, 1 the bump map, in the order Terrain keeps.
                 textureList.Clear();
