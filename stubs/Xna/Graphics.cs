@@ -103,8 +103,6 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public class GraphicsDevice
     {
-        private readonly RenderTarget2D[] renderTargets = new RenderTarget2D[4];
-
         public DisplayMode DisplayMode { get; } = new DisplayMode();
         public Viewport Viewport { get; set; }
         public RenderState RenderState { get; } = new RenderState();
@@ -127,10 +125,7 @@ namespace Microsoft.Xna.Framework.Graphics
         public void DrawPrimitives(PrimitiveType primitiveType, int startVertex, int primitiveCount) { }
         public void DrawIndexedPrimitives(PrimitiveType primitiveType, int baseVertex, int minVertexIndex, int numVertices, int startIndex, int primitiveCount) { }
 
-        public void SetRenderTarget(int renderTargetIndex, RenderTarget2D renderTarget)
-        {
-            renderTargets[renderTargetIndex] = renderTarget;
-        }
+        public void SetRenderTarget(int renderTargetIndex, RenderTarget2D renderTarget) { }
 
         public void ResolveRenderTarget(int renderTargetIndex) { }
     }
