@@ -415,10 +415,30 @@ namespace ElementalGame
                 }
                 else if (gameType == GameType.SURVIVAL)
                 {
+                    bool everyBotIsDead = true;
+                    for (int i = 0; i < _objectLibrary.bots.Count; i++)
+                    {
+                        if (_objectLibrary.bots[i].IsAlive())
+                        {
+                            everyBotIsDead = false;
+                        }
+                    }
+                    // Bots respawn only after the whole group is dead, which brings them back as a
+                    // wave, also while a human lives. Bots whose killedBy is -1 stay down.
+                    if (everyBotIsDead)
+                    {
+                        for (int i = 0; i < _objectLibrary.bots.Count; i++)
+                        {
+                            if (!_objectLibrary.bots[i].IsAlive() && _objectLibrary.bots[i].killedBy != -1)
+                            {
+                                _objectLibrary.bots[i].SpawnPlayer(); //Spawn the dead player
+                            }
+                        }
+                    }
                     for (int i = 0; i < objectLibrary.humans.Count; i++)
                     {
-                        // Survival ends only once every human is dead. One living human returns at
-                        // once.
+                        // Survival ends only once every human is dead. One living human returns
+                        // before the game-over part below.
                         if (objectLibrary.humans[i].IsAlive())
                             return;
                         // Because the test is >= and counter starts at 0, a later player with
@@ -431,26 +451,6 @@ namespace ElementalGame
                     }
 
 
-                    bool everyBotIsDead = true;
-                    for (int i = 0; i < _objectLibrary.bots.Count; i++)
-                    {
-                        if (_objectLibrary.bots[i].IsAlive())
-                        {
-                            everyBotIsDead = false;
-                        }
-                    }
-                    // Bots respawn only after the whole group is dead, which brings them back as a
-                    // wave. Bots whose killedBy is -1 stay down.
-                    if (everyBotIsDead)
-                    {
-                        for (int i = 0; i < _objectLibrary.bots.Count; i++)
-                        {
-                            if (!_objectLibrary.bots[i].IsAlive() && _objectLibrary.bots[i].killedBy != -1)
-                            {
-                                _objectLibrary.bots[i].SpawnPlayer(); //Spawn the dead player
-                            }
-                        }
-                    }
                     // A counter of zero means no human scored a kill, so every kill row is hidden.
                     if (counter == 0)
                     {

@@ -234,6 +234,22 @@ namespace ElementalGame.Tests
         }
 
         [Fact]
+        public void SurvivalBringsTheBotsBackAsAWaveWhilePlayerOneLives()
+        {
+            // Bots of 1 health die landing from 500 units up, each a death credited to itself, about
+            // 100 frames in; player 1 lands unhurt from 50 units.
+            GameRun run = new GameRun();
+            AI.AI_MAX_HEALTH = 1;
+            run.Run(Match(new[] { "Right", "" }, "*130"));
+
+            ObjectLibrary library = run.Flow.objectLibrary;
+            Assert.Equal(5, library.bots.Count);
+            Assert.All(library.bots, bot => Assert.True(bot.IsAlive() && bot.mass.currentPosition.Y - bot.spawnTerrainHeight > 200, "the bot falls again"));
+            Assert.Equal(100f, library.humans[0].health);
+            Assert.Equal(ElementalGame.GameState.GAME_MODE, ElementalGame.gameState);
+        }
+
+        [Fact]
         public void EscapeDuringMatchQuitsToLevelSetup()
         {
             GameRun run = new GameRun().Run(Match(new string[0], "*10", "Escape", "", "*5"));
