@@ -370,7 +370,7 @@ namespace ElementalGame
             } 
             else if (this.aiState == AIState.ATTACK)
             {
-                if (this.playerToAttack != null)
+                if (this.playerToAttack != null && this.playerToAttack.IsAlive())
                 {
                     Vector3 direction = this.playerToAttack.mass.currentPosition - this.mass.currentPosition;
 
@@ -496,7 +496,7 @@ namespace ElementalGame
                             this.jumpTimer = System.Diagnostics.Stopwatch.StartNew();
 
                         TimeSpan ts = this.jumpTimer.Elapsed;
-                        if (ts.Seconds >= JUMP_DELAY)
+                        if (ts.TotalSeconds >= JUMP_DELAY)
                         {
                             this.controllerInput.jump = true;
                             this.jumpTimer = System.Diagnostics.Stopwatch.StartNew();

@@ -213,7 +213,7 @@ namespace ElementalGame
                 if (data[i].W != 0)  //when W is different than 0, than something was found!
 
                 {
-                    Vector3 worldSpace = device.Viewport.Unproject(
+                    Vector3 worldSpace = this.AI_Vision_Viewport.Unproject(
                                             new Vector3(data[i].X, data[i].Y, data[i].Z),
                                             proj,
                                             view, 

@@ -59,7 +59,11 @@ namespace ElementalGame
             {
                 for (int i = 0; i < music.Count; i++)
                 {
-                    music[i].Resume();
+                    // A cue that was never started has nothing to resume, so it is played.
+                    if (music[i].IsPaused)
+                        music[i].Resume();
+                    else
+                        music[i].Play();
                     musicPlaying = true;
                 }
             }
@@ -119,7 +123,7 @@ namespace ElementalGame
 
         /// <summary>
         /// Stops and drops every current cue before starting a new one, so only one song is
-        /// tracked. The cue is stored even when music is off, so Update can resume it later.
+        /// tracked. The cue is stored even when music is off, so Update can start it later.
         /// </summary>
         public static void PlayLevelSong(String songName)
         {
@@ -130,7 +134,8 @@ namespace ElementalGame
             music.Clear();
             Cue cue = soundBank.GetCue(songName);
             // musicPlaying is true even when the music setting is off. The next Update sees the
-            // mismatch and pauses the cue, which was never started.
+            // mismatch and pauses the cue, which was never started, so switching music on later
+            // plays it.
             musicPlaying = true;
             music.Add(cue);
             if (ElementalGame.music)

@@ -88,7 +88,7 @@ namespace ElementalGame
                 normalChange1 = normalComponent;
                 CalculateVelocityComponents(-normalVector, mass2.velocity);
                 normalChange2 = normalComponent;
-                changeComponent = normalChange1 - normalChange2;
+                changeComponent = normalChange2 - normalChange1;
             }
             else
             {
@@ -222,8 +222,11 @@ namespace ElementalGame
                                 {
                                     //Try to interact...
                                     //If true, the second particle was merged into the first and removed
+                                    Mass outerMass = oldDynamicList[i];
                                     bool test = ParticleInteraction(oldDynamicList[i], checkMass);
-                                    if (test == true)
+                                    // A merged particle that lay later in the list leaves this slot
+                                    // holding the outer mass, so there is nothing to step back over.
+                                    if (test == true && !(i < oldDynamicList.Count && oldDynamicList[i] == outerMass))
                                     {
                                         // After a removal the index may now be past the end; in
                                         // that case step back before the terrain test so the last
@@ -270,21 +273,22 @@ namespace ElementalGame
                                             // absorbed the particle and it was removed from the
                                             // dynamic list, which is why only this branch
                                             // re-indexes.
-                                            if (((Player)checkMass.gameObjectPointer).IsAlive() && PlayerHitByParticle((Player)checkMass.gameObjectPointer, (Particle)oldDynamicList[i].gameObjectPointer))
+                                            if (((Player)checkMass.gameObjectPointer).IsAlive())
                                             {
+                                                bool absorbed = PlayerHitByParticle((Player)checkMass.gameObjectPointer, (Particle)oldDynamicList[i].gameObjectPointer);
                                                 killedPlayer = (Player)checkMass.gameObjectPointer;
 
                                                 if (!killedPlayer.IsAlive())
                                                     AssignKillCredit(killedPlayer, objectLibrary);
 
-                                                if (i < oldDynamicList.Count)
+                                                if (absorbed && i < oldDynamicList.Count)
                                                 {
                                                     removedThisFrame = true;
                                                     ObjectTerrainCollision(oldDynamicList[i], oldDynamicList[i].objectHeight, objectLibrary.terrain);
                                                     i--;
                                                     break;
                                                 }
-                                                else
+                                                else if (absorbed)
                                                 {
                                                     i--;
                                                     ObjectTerrainCollision(oldDynamicList[i], oldDynamicList[i].objectHeight, objectLibrary.terrain);
@@ -630,9 +634,10 @@ namespace ElementalGame
             {
                 float angle = (float)Math.Acos(Vector3.Dot(surfaceNormal, objectVelocity) / objectVelocity.Length());
 
-                // Rounding can push the cosine just past ±1, where Acos returns NaN.
+                // Rounding can push the cosine just past ±1, where Acos returns NaN; past -1 the
+                // velocity points against the normal, an angle of pi.
                 if (float.IsNaN(angle))
-                    angle = 0;
+                    angle = Vector3.Dot(surfaceNormal, objectVelocity) < 0 ? (float)Math.PI : 0;
 
                 //Re-notate angle between force and normal vector
                 float angleBetween = (float)(Math.PI / 2 - angle);

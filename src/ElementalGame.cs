@@ -181,7 +181,7 @@ namespace ElementalGame {
             enableFPSDisplay = true;
             framesPerSecond = new Stopwatch();
             framesPerSecond.Start();
-            // Runs after menuSystem is built because a good read ends by calling into its pause
+            // Runs after menuSystem is built because the read ends by calling into its pause
             // screen.
             LoadXMLSetting();
 
@@ -190,9 +190,9 @@ namespace ElementalGame {
 
         private void LoadXMLSetting() {
             #region XML
-            // Any failure while reading or parsing the settings file returns here, so defaults are
-            // kept for every setting not already read and pauseScreen.SetDefaults below is
-            // skipped.
+            // Any failure while reading or parsing the settings file stops the reading here, so
+            // defaults are kept for every setting not already read, and pauseScreen.SetDefaults
+            // below still shows the values in use.
             try {
                 XmlDocument doc = new XmlDocument();
                 // With no resolver, external DTDs and entities referenced by the settings file are
@@ -255,7 +255,6 @@ namespace ElementalGame {
                 }
             }
             catch {
-                return;
             } 
             #endregion
 
@@ -263,10 +262,12 @@ namespace ElementalGame {
 
         }
         protected override void LoadGraphicsContent(bool loadAllContent) {
-            // Runs again whenever the device is reset, which clears the player count and restarts
-            // the title song.
-            TOTAL_PLAYERS = 0;
-            Audio.PlayTitleSong();
+            // Runs again whenever the device is reset; only a full load, at start, clears the
+            // player count and starts the title song.
+            if (loadAllContent) {
+                TOTAL_PLAYERS = 0;
+                Audio.PlayTitleSong();
+            }
         }
         public void LoadGame(bool loadAllContent) {
         }

@@ -295,6 +295,7 @@ namespace ElementalGame
                                 for (int i = 0; i < ElementalGame.TOTAL_PLAYERS; i++)
                                 {
                                     ElementalGame.menuSystem.gameOverScreen.GetMenu().GetMenuElement(i + 2).SetTitle("Player " + (i + 1) + " Kills = " + objectLibrary.humans[i].kills);
+                                    ElementalGame.menuSystem.gameOverScreen.GetMenu().GetMenuElement(i + 2).Show();
                                 }
                             }
                             else
@@ -317,6 +318,10 @@ namespace ElementalGame
                             else if (ElementalGame.TOTAL_PLAYERS == 1)
                             {
                                 ElementalGame.menuSystem.gameOverScreen.GetMenu().GetMenuElement(0).SetTitle("Congratulations! You Killed Yourself!");
+                            }
+                            else if (totalLivingBots > 1)
+                            {
+                                ElementalGame.menuSystem.gameOverScreen.GetMenu().GetMenuElement(0).SetTitle("Bots Win!");
                             }
 
                             // Menu elements 2 to 5 hold the kill line for each of up to four

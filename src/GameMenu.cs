@@ -67,7 +67,7 @@ namespace ElementalGame
         {
             AddMenuButton(title);
             if (visible==false)
-                GetMenuElement(title).Hide();
+                menuElements[menuElements.Count - 1].Hide();
         }
 
         public void AddMenuButton(String title)
@@ -79,7 +79,7 @@ namespace ElementalGame
         {
             AddMenuOption(title, options);
             if (visible==false)
-                GetMenuElement(title).Hide();
+                menuElements[menuElements.Count - 1].Hide();
         }
 
         public void AddMenuOption(String title, params String[] options)
@@ -121,7 +121,7 @@ namespace ElementalGame
             AddValueInput(title, minValue, maxValue, defaultValue, increment);
 
             if (visible==false)
-                GetMenuElement(title).Hide();
+                menuElements[menuElements.Count - 1].Hide();
         }
 
         public void AddValueInput(String title, int minValue, int maxValue, int defaultValue, int increment)
@@ -143,8 +143,9 @@ namespace ElementalGame
         }
 
         /// <summary>
-        /// Moves up, recursing past hidden elements and labels; a label at index 0 bounces forward
-        /// instead. If every element is hidden or a label, the recursion never settles.
+        /// Moves up, recursing past hidden elements and labels; a hidden element or label at index
+        /// 0 bounces forward instead. If every element is hidden or a label, the recursion never
+        /// settles.
         /// </summary>
         public void PreviousMenuElement()
         {
@@ -158,8 +159,11 @@ namespace ElementalGame
             if (!GetActiveMenuElement().isVisible())
             {
                 // Recursion keeps stepping back until a visible element is found; at index 0 it
-                // retries index 0 again.
-                PreviousMenuElement();
+                // steps forward to the first visible element below it.
+                if (activeElementIndex == 0)
+                    NextMenuElement();
+                else
+                    PreviousMenuElement();
             }
 
             // Check for the top list item is a title, and skip it
@@ -178,7 +182,7 @@ namespace ElementalGame
 
         /// <summary>
         /// Moves down with the same skipping rules as PreviousMenuElement, clamping at the last
-        /// element and bouncing back from a trailing label.
+        /// element and bouncing back from a trailing hidden element or label.
         /// </summary>
         public void NextMenuElement()
         {
@@ -191,7 +195,10 @@ namespace ElementalGame
             // If this element is hidden, keep scrolling
             if (!GetActiveMenuElement().isVisible())
             {
-                NextMenuElement();
+                if (activeElementIndex == menuElements.Count - 1)
+                    PreviousMenuElement();
+                else
+                    NextMenuElement();
             }
 
             // Skip the title if on the last list item

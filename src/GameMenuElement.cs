@@ -124,9 +124,9 @@ namespace ElementalGame
 
         public void RandomIndex()
         {
-            // Once every image has been used, the cycle starts again; with no images, the list
-            // stays empty and Next(0) returns 0, which GetCurrentTexture then rejects.
-            if (used.Count == images.Count)
+            // Once every image has been used, the cycle starts again; with no images, Next(0)
+            // returns 0, which GetCurrentTexture then rejects, and the next call clears it again.
+            if (used.Count >= images.Count)
             {
                 used.Clear();
             }
@@ -192,10 +192,9 @@ namespace ElementalGame
             this.maxValue = maxValue;
             this.value = defaultValue;
             this.valueIncrement = increment;
-            // Ratio divides the raw value by the range without subtracting minValue, so it reaches
-            // 1 only when minValue is 0; equal min and max give division by zero in float
-            // (infinity or NaN).
-            this.valueRatio = (float)this.value / (float)(this.maxValue - this.minValue);
+            // Ratio is the value's place in the range, 0 at minValue and 1 at maxValue; equal min
+            // and max give division by zero in float (infinity or NaN).
+            this.valueRatio = (float)(this.value - this.minValue) / (float)(this.maxValue - this.minValue);
 
             type = MenuElementType.VALUE;
         }
@@ -218,7 +217,7 @@ namespace ElementalGame
             {
                 value = maxValue;
             }
-            this.valueRatio = (float)this.value / (float)(this.maxValue - this.minValue);
+            this.valueRatio = (float)(this.value - this.minValue) / (float)(this.maxValue - this.minValue);
         }
 
         public void Decrement()
@@ -228,7 +227,7 @@ namespace ElementalGame
             {
                 value = minValue;
             }
-            this.valueRatio = (float)this.value / (float)(this.maxValue - this.minValue);
+            this.valueRatio = (float)(this.value - this.minValue) / (float)(this.maxValue - this.minValue);
         }
     }
 

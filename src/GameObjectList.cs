@@ -298,7 +298,9 @@ namespace ElementalGame
             }
 
             // A new vertex buffer and declaration are created on every Draw call, sized to the
-            // current instance count.
+            // current instance count; the previous frame's are released first.
+            if (vertexBuffer != null) vertexBuffer.Dispose();
+            if (vertexDeclaration != null) vertexDeclaration.Dispose();
             vertexBuffer = new VertexBuffer(ElementalGame.graphics.GraphicsDevice, typeof(VertexFogBinormalTangent), instanceData.Length, ResourceUsage.None, ResourceManagementMode.Automatic);
             vertexBuffer.SetData(instanceData);
 
@@ -353,7 +355,7 @@ namespace ElementalGame
                         pass.Begin();
                         // Each pass issues one indexed draw. The instance count comes from the
                         // stream-0 frequency set above.
-                        ElementalGame.graphics.GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleStrip, meshPart.BaseVertex, 0, meshPart.NumVertices,
+                        ElementalGame.graphics.GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, meshPart.BaseVertex, 0, meshPart.NumVertices,
                             meshPart.StartIndex, meshPart.PrimitiveCount);
                         pass.End();
                     }

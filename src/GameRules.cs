@@ -99,26 +99,30 @@ namespace ElementalGame
                                 if (botsAlive == 0)
                                 {
                                     ElementalGame.menuSystem.gameOverScreen.GetMenu().GetMenuElement(0).SetTitle("Player " + playerWon + " Wins!");
-                                    // This path sets kill lines only for existing players and
-                                    // neither shows nor hides elements 2 to 5, so their visibility
-                                    // stays as it was.
+                                    // This path sets and shows kill lines only for existing
+                                    // players and leaves the other lines as they were.
                                     for (int i = 0; i < XML.SystemSettings.TOTAL_PLAYERS; i++)
+                                    {
                                         ElementalGame.menuSystem.gameOverScreen.GetMenu().GetMenuElement(i + 2).SetTitle("Player " + (i + 1) + " Kills = " + objectLibrary.humans[i].kills);
+                                        ElementalGame.menuSystem.gameOverScreen.GetMenu().GetMenuElement(i + 2).Show();
+                                    }
                                 }
                                 else // Game is not yet over.
                                     return;
                             }
                             else if (humansAlive == 0)
                             {
-                                // If none of these three cases match, such as two bots still
-                                // alive, the headline keeps its previous text but the state still
-                                // becomes GAME_OVER below.
+                                // Two or more bots still alive win together. With no bots and
+                                // several players dead at once, the headline keeps its previous
+                                // text but the state still becomes GAME_OVER below.
                                 if (botsAlive == 1) // Bot Won
                                     ElementalGame.menuSystem.gameOverScreen.GetMenu().GetMenuElement(0).SetTitle("Bot#" + botWon + " Wins!");
                                 else if (botsAlive == 0 && objectLibrary.bots.Count > 0) // Even where at 0
                                     ElementalGame.menuSystem.gameOverScreen.GetMenu().GetMenuElement(0).SetTitle("Everybody dies!");
                                 else if (XML.SystemSettings.TOTAL_PLAYERS == 1)  // Killed yourself, so there is no win... but how did that even happen?
                                     ElementalGame.menuSystem.gameOverScreen.GetMenu().GetMenuElement(0).SetTitle("Congratulations! You Killed Yourself!");
+                                else if (botsAlive > 1)
+                                    ElementalGame.menuSystem.gameOverScreen.GetMenu().GetMenuElement(0).SetTitle("Bots Win!");
 
                                 for (int i = 0; i < 4; i++)
                                 {

@@ -46,11 +46,12 @@ namespace ElementalGame
         }
 
         /// <summary>
-        /// Removes only the first matching entry, then renumbers, so every body after it shifts
-        /// down one index.
+        /// Pulls current values back first, then removes only the first matching entry and
+        /// renumbers, so every body after it shifts down one index.
         /// </summary>
         public void RemoveMass(Mass mass)
         {
+            RetrieveValues();
             masses.Remove(mass);
             ConvertToVariables();
         }

@@ -6,6 +6,7 @@ using Microsoft.Xna.Framework.Input;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 using System.Xml;
 using System.Xml.Serialization;
@@ -135,6 +136,8 @@ namespace ElementalGame
             StopAllSoundsAndRumble();
             playerController = new GameController();
             rumbleEventList.Clear();
+            leftRumbleAmount = 0;
+            rightRumbleAmount = 0;
 
             isConnected = true;
 
@@ -142,16 +145,16 @@ namespace ElementalGame
             {
                 // startx and startz are fractions of the collision map size. For example, with a
                 // map size of 512, a startx of 0.25 gives a terrain X of 128.
-                int terrainX = (int)(Terrain.collisionMapSize * float.Parse(node.Attributes["startx"].Value));
-                int terrainZ = (int)(Terrain.collisionMapSize * float.Parse(node.Attributes["startz"].Value));
+                int terrainX = (int)(Terrain.collisionMapSize * float.Parse(node.Attributes["startx"].Value, CultureInfo.InvariantCulture));
+                int terrainZ = (int)(Terrain.collisionMapSize * float.Parse(node.Attributes["startz"].Value, CultureInfo.InvariantCulture));
                 // The spawn point is placed 50 units above spawnTerrainHeight.
                 SetSpawnPoint(new Vector3(terrainX, spawnTerrainHeight + 40f + 10f, terrainZ));
             }
             catch
             {
-                // If either attribute is missing or cannot be parsed, the method returns before
-                // base.LoadLevel runs, while isConnected has already been set to true.
-                return;
+                // If either attribute is missing or cannot be parsed, the level load fails here
+                // rather than leave a connected player without its spawn point and level state.
+                throw;
             }
 
             base.LoadLevel(graphics, content, node);
@@ -173,12 +176,15 @@ namespace ElementalGame
             }
 
             // stopAllRumble is restarted by every AddRumble call. If 300 ms pass with no new
-            // rumble, the motors are zeroed and every pending event is dropped. Before the first
-            // AddRumble the stopwatch has never run, reads 0, and this never fires.
+            // rumble, the motors and their totals are zeroed and every pending event is dropped.
+            // Before the first AddRumble the stopwatch has never run, reads 0, and this never
+            // fires.
             if (stopAllRumble.ElapsedMilliseconds >= STOP_ALL_RUMBLETIME_MILLI)
             {
                 GamePad.SetVibration(playerController.playerControllerIndex, 0, 0);
                 rumbleEventList.Clear();
+                leftRumbleAmount = 0;
+                rightRumbleAmount = 0;
             }
                 
             // A left hit takes priority. When both sides are hit in the same frame, only the left
@@ -203,7 +209,7 @@ namespace ElementalGame
                 {
                     leftRumbleAmount -= rumbleEventList[i].leftRumbleAmount;
                     rightRumbleAmount -= rumbleEventList[i].rightRumbleAmount;
-                    GamePad.SetVibration(playerController.playerControllerIndex, leftRumbleAmount, rightRumbleAmount);
+                    GamePad.SetVibration(playerController.playerControllerIndex, Math.Min(leftRumbleAmount, MAX_RUMBLE_VALUE), Math.Min(rightRumbleAmount, MAX_RUMBLE_VALUE));
                     rumbleEventList.RemoveAt(i);
                     i--;
                 }
@@ -229,14 +235,12 @@ namespace ElementalGame
             rumbleEventList.Add(new RumbleEvent());
             rumbleEventList[rumbleEventList.Count - 1].Activate(left, right, duration);
 
-            // Amounts add up across overlapping events and are capped at 1 per motor. For example,
-            // 0.5 plus 0.8 is sent as 1.0.
+            // Amounts add up across overlapping events and are capped at 1 per motor when sent, so
+            // the totals stay exact as events stop. For example, 0.5 plus 0.8 is sent as 1.0.
             leftRumbleAmount += left;
             rightRumbleAmount += right;
-            if (leftRumbleAmount > MAX_RUMBLE_VALUE) leftRumbleAmount = MAX_RUMBLE_VALUE;
-            if (rightRumbleAmount > MAX_RUMBLE_VALUE) rightRumbleAmount = MAX_RUMBLE_VALUE;
 
-            GamePad.SetVibration(playerController.playerControllerIndex, leftRumbleAmount, rightRumbleAmount);
+            GamePad.SetVibration(playerController.playerControllerIndex, Math.Min(leftRumbleAmount, MAX_RUMBLE_VALUE), Math.Min(rightRumbleAmount, MAX_RUMBLE_VALUE));
             // Any new rumble pushes back the 300 ms stop-all cutoff that UpdateRumble checks.
             stopAllRumble = Stopwatch.StartNew();
         }
@@ -378,8 +382,11 @@ namespace ElementalGame
             HUD.UpdateImageDraw(hudWaterLit, waterElementSelected);
             HUD.UpdateImageDraw(hudEarthDark, !earthElementSelected);
             HUD.UpdateImageDraw(hudEarthLit, earthElementSelected);
-            // Only the active shield's icon is switched on here. All four icons are hidden only
-            // when no shield is active.
+            // All four shield icons are hidden, then only the active shield's icon is switched on.
+            HUD.UpdateImageDraw(hudEarthShield, false);
+            HUD.UpdateImageDraw(hudFireShield, false);
+            HUD.UpdateImageDraw(hudWaterShield, false);
+            HUD.UpdateImageDraw(hudAirShield, false);
             if (activeShield == ShieldType.WIND_SHIELD)
             {
                 HUD.UpdateImageDraw(hudAirShield, true);
@@ -395,13 +402,6 @@ namespace ElementalGame
             else if (activeShield == ShieldType.WATER_SHIELD)
             {
                 HUD.UpdateImageDraw(hudWaterShield, true);
-            }
-            else
-            {
-                HUD.UpdateImageDraw(hudEarthShield, false);
-                HUD.UpdateImageDraw(hudFireShield, false);
-                HUD.UpdateImageDraw(hudWaterShield, false);
-                HUD.UpdateImageDraw(hudAirShield, false);
             }
             // The HUD shows the direct-attack icon or the area-of-effect icon, never both,
             // matching terrainModEnabled.
@@ -443,8 +443,7 @@ namespace ElementalGame
             stickBack = HUD.AddImageDisplay(content.Load<Texture2D>("_textures/syringe"), new Vector2(viewport.Width - 100 * sizeRatioH - borderTexture_side.Width , (float)(borderTexture_side.Width)), (int)(50 * sizeRatioH), (int)(200 * sizeRatioH), Color.White, true);
             stickBack2 = HUD.AddImageDisplay(content.Load<Texture2D>("_textures/syringe"), new Vector2(viewport.Width - 50 * sizeRatioH - borderTexture_side.Width, (float)(borderTexture_side.Width)), (int)(50 * sizeRatioH), (int)(200 * sizeRatioH), Color.White, true);
 
-            // The dark fire glyph is added with zero width and height.
-            hudFireDark = HUD.AddImageDisplay(content.Load<Texture2D>("_textures/ModGlyphDark"), new Vector2(viewport.Width - 50 * sizeRatioH - borderTexture_side.Width, borderTexture_side.Width + 250 * sizeRatioH), 0, 0, Color.White, true);
+            hudFireDark = HUD.AddImageDisplay(content.Load<Texture2D>("_textures/ModGlyphDark"), new Vector2(viewport.Width - 50 * sizeRatioH - borderTexture_side.Width, borderTexture_side.Width + 250 * sizeRatioH), (int)(50 * sizeRatioH), (int)(50 * sizeRatioH), Color.White, true);
             hudFireLit = HUD.AddImageDisplay(content.Load<Texture2D>("_textures/ModGlyph"), new Vector2(viewport.Width - 50 * sizeRatioH - borderTexture_side.Width, borderTexture_side.Width + 250 * sizeRatioH), (int)(50 * sizeRatioH), (int)(50 * sizeRatioH), Color.White, false);
             hudEarthDark = HUD.AddImageDisplay(content.Load<Texture2D>("_textures/EarthDark"), new Vector2(viewport.Width - 75 * sizeRatioH - borderTexture_side.Width, borderTexture_side.Width + 295 * sizeRatioH), (int)(50 * sizeRatioH), (int)(50 * sizeRatioH), Color.White, true);
             hudEarthLit = HUD.AddImageDisplay(content.Load<Texture2D>("_textures/EarthLit"), new Vector2(viewport.Width - 75 * sizeRatioH - borderTexture_side.Width, borderTexture_side.Width + 295 * sizeRatioH), (int)(50 * sizeRatioH), (int)(50 * sizeRatioH), Color.White, false);
@@ -461,7 +460,7 @@ namespace ElementalGame
 
             int targetSize = (int)(50 * sizeRatioH);
             // The target image is centred in the viewport from its width and height.
-            hudTargetIndex = HUD.AddImageDisplay(content.Load<Texture2D>("_textures/target"), new Vector2((viewport.Width / 2f) - (targetSize / 2), (viewport.Height / 2f) - (targetSize / 2)), (int)(targetSize * sizeRatioH), (int)(targetSize * sizeRatioH), Color.White, true);
+            hudTargetIndex = HUD.AddImageDisplay(content.Load<Texture2D>("_textures/target"), new Vector2((viewport.Width / 2f) - (targetSize / 2), (viewport.Height / 2f) - (targetSize / 2)), targetSize, targetSize, Color.White, true);
             hudDPadGlyph = HUD.AddImageDisplay(content.Load<Texture2D>("_textures/DPAD_Glyph"), new Vector2(borderTexture_side.Width, viewport.Height - borderTexture_top.Height - 100 * sizeRatioH), (int)(100 * sizeRatioH), (int)(100 * sizeRatioH), Color.White, true);
             // The reticle's start position matches the offsets UpdateHUD uses, with thermal and
             // mass values of zero.

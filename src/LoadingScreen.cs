@@ -33,6 +33,7 @@ namespace ElementalGame
 
         public void Draw(SpriteBatch spriteBatch)
         {
+            RotateGlyph();
             base.Draw(spriteBatch);
             // Scaled from 800x600 layout units: at 1600x1200, x becomes 537*1600/800 = 1074.
             // Integer division truncates. Rotation is about the texture centre.

@@ -1,8 +1,8 @@
 /*
  * A game object drawn from a Mass handed in at construction. Loading and updating defer entirely
  * to GameObject, no shadow is drawn, and Draw rebuilds the world matrix from the mass each frame
- * before drawing every part of the named model with the BasicLightingShaderMain technique, taking
- * material values from the model's ModelInfo.
+ * before drawing every part of the named model's richest mesh with the BasicLightingShaderMain
+ * technique, taking textures from the model's ModelInfo and material values from this object.
  */
 using System.Xml;
 using Microsoft.Xna.Framework;
@@ -65,14 +65,14 @@ namespace ElementalGame
             // Shader parameters are set once per object before the mesh loop, so every part shares
             // the same world matrix, textures and a shininess of 7000.
             ShaderParameters.coreShininess.SetValue(7000.0f);
-            ShaderParameters.coreMaterialDiffuse.SetValue(modelInfo.materialDiffuse);
-            ShaderParameters.coreMaterialSpecular.SetValue(modelInfo.materialSpecular); ;
+            ShaderParameters.coreMaterialDiffuse.SetValue(materialDiffuse);
+            ShaderParameters.coreMaterialSpecular.SetValue(materialSpecular); ;
             ShaderParameters.modelTexture1.SetValue(modelInfo.currentTexture);
             ShaderParameters.bumpTexture1.SetValue(modelInfo.bumpTexture);
             int passes;
             EffectPass currentPass;
 
-            foreach (ModelMesh meshData in modelInfo.model.Meshes)
+            foreach (ModelMesh meshData in modelInfo.maxModel.Meshes)
             {
                 // The index buffer is bound per mesh, while the vertex declaration and stream are
                 // bound per part with that part's own offset and stride.

@@ -9,6 +9,7 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using System.Diagnostics;
+using System.Globalization;
 
 namespace ElementalGame
 {
@@ -68,7 +69,7 @@ namespace ElementalGame
 
         /// <summary>
         /// Size of the shared pool of preallocated masses; every object takes the next one through
-        /// darkMatterIterator, and nothing here checks for running past the end.
+        /// darkMatterIterator. Past the end, shots reuse the masses that were cleared.
         /// </summary>
         public static int darkMatterCount = 5000;
 
@@ -180,8 +181,8 @@ namespace ElementalGame
         }
 
         /// <summary>
-        /// If the file is missing or malformed, the method returns before any physics, fog, terrain
-        /// or sky setup and before the shader loads.
+        /// If the file is missing or malformed, the load fails before any physics, fog, terrain or
+        /// sky setup and before the shader loads.
         /// </summary>
         public void LoadTerrain(GraphicsDeviceManager graphics, ContentManager content, string xmlFileName)
         {
@@ -225,26 +226,26 @@ namespace ElementalGame
             }
             catch
             {
-                return;
+                throw;
             }
 
             if (physicsNode != null)
             {
                 // Gravity is applied along the Y axis with the value given in the file, so a
                 // downward pull needs a negative number.
-                Mass.gravityForce = float.Parse(physicsNode.Attributes["gravity"].Value);
+                Mass.gravityForce = float.Parse(physicsNode.Attributes["gravity"].Value, CultureInfo.InvariantCulture);
                 Mass.accelDueToGravity = new Vector3(0, Mass.gravityForce, 0);
-                Terrain.frictionConstant = float.Parse(physicsNode.Attributes["friction"].Value);
+                Terrain.frictionConstant = float.Parse(physicsNode.Attributes["friction"].Value, CultureInfo.InvariantCulture);
             }
 
             if (fogNode != null)
             {
-                ObjectLibrary.fogDensity = float.Parse(fogNode.Attributes["density"].Value);
-                ObjectLibrary.zMaxDepth = float.Parse(fogNode.Attributes["depth"].Value);
-                ObjectLibrary.fogColor[0] = float.Parse(fogNode.Attributes["red"].Value);
-                ObjectLibrary.fogColor[1] = float.Parse(fogNode.Attributes["green"].Value);
-                ObjectLibrary.fogColor[2] = float.Parse(fogNode.Attributes["blue"].Value);
-                ObjectLibrary.fogColor[3] = float.Parse(fogNode.Attributes["alpha"].Value);
+                ObjectLibrary.fogDensity = float.Parse(fogNode.Attributes["density"].Value, CultureInfo.InvariantCulture);
+                ObjectLibrary.zMaxDepth = float.Parse(fogNode.Attributes["depth"].Value, CultureInfo.InvariantCulture);
+                ObjectLibrary.fogColor[0] = float.Parse(fogNode.Attributes["red"].Value, CultureInfo.InvariantCulture);
+                ObjectLibrary.fogColor[1] = float.Parse(fogNode.Attributes["green"].Value, CultureInfo.InvariantCulture);
+                ObjectLibrary.fogColor[2] = float.Parse(fogNode.Attributes["blue"].Value, CultureInfo.InvariantCulture);
+                ObjectLibrary.fogColor[3] = float.Parse(fogNode.Attributes["alpha"].Value, CultureInfo.InvariantCulture);
             }
 
             if (terrainNode != null)
@@ -269,7 +270,7 @@ namespace ElementalGame
         {
             XmlNode musicNode = null;
             XmlNode propsNode = null;
-            // Human ids 0-3 index this array directly; any other id or bad attribute aborts the
+            // Human ids 0-3 index this array directly; any other id or bad attribute fails the
             // whole load.
             XmlNode[] humanNodeList = new XmlNode[4];
             XmlNode[] botNodeList = new XmlNode[ObjectLibrary.MAX_NUMBER_OF_BOTS];
@@ -298,14 +299,14 @@ namespace ElementalGame
                                 {
                                     try
                                     {
-                                        // A bad id or a missing attribute returns from LoadLevel,
-                                        // leaving the props, bots and draw lists unbuilt.
+                                        // A bad id or a missing attribute fails LoadLevel, rather
+                                        // than leave the props, bots and draw lists unbuilt.
                                         int index = int.Parse(nextChild.Attributes["id"].Value);
                                         humanNodeList[index] = nextChild;
                                     }
                                     catch
                                     {
-                                        return;
+                                        throw;
                                     }
                                 }
                             }
@@ -324,7 +325,7 @@ namespace ElementalGame
                                     }
                                     catch
                                     {
-                                        return;
+                                        throw;
                                     }
                                 }
                             }
@@ -334,7 +335,7 @@ namespace ElementalGame
             }
             catch
             {
-                return;
+                throw;
             }
 
             if (musicNode != null)
@@ -375,10 +376,10 @@ namespace ElementalGame
                 if (humanNodeList[i] != null)
                 {
                     // Start positions are fractions of the collision map; for example, 0.5 on a
-                    // map of 256 gives cell 128. A fraction of 1.0 indexes one cell past the end.
-                    int humanX = (int)(Terrain.collisionMapSize * float.Parse(humanNodeList[i].Attributes["startx"].Value));
-                    int humanZ = (int)(Terrain.collisionMapSize * float.Parse(humanNodeList[i].Attributes["startz"].Value));
-                    this.humans[i].spawnTerrainHeight = this.terrain.collisionHeightData[humanX, humanZ];
+                    // map of 256 gives cell 128. A fraction of 1.0 reads the last cell.
+                    int humanX = (int)(Terrain.collisionMapSize * float.Parse(humanNodeList[i].Attributes["startx"].Value, CultureInfo.InvariantCulture));
+                    int humanZ = (int)(Terrain.collisionMapSize * float.Parse(humanNodeList[i].Attributes["startz"].Value, CultureInfo.InvariantCulture));
+                    this.humans[i].spawnTerrainHeight = this.terrain.collisionHeightData[Math.Min(humanX, Terrain.collisionMapSize - 1), Math.Min(humanZ, Terrain.collisionMapSize - 1)];
                     this.humans[i].LoadLevel(graphics, content, humanNodeList[i]);
                     lookupMap.AddDynamic(this.humans[i].mass);
                 }
@@ -393,8 +394,8 @@ namespace ElementalGame
 
                 if (botNodeList[i] != null)
                 {
-                    botX = (int)(Terrain.collisionMapSize * float.Parse(botNodeList[i].Attributes["startx"].Value));
-                    botZ = (int)(Terrain.collisionMapSize * float.Parse(botNodeList[i].Attributes["startz"].Value));
+                    botX = (int)(Terrain.collisionMapSize * float.Parse(botNodeList[i].Attributes["startx"].Value, CultureInfo.InvariantCulture));
+                    botZ = (int)(Terrain.collisionMapSize * float.Parse(botNodeList[i].Attributes["startz"].Value, CultureInfo.InvariantCulture));
                 }
                 else //random
                 {
@@ -407,7 +408,7 @@ namespace ElementalGame
                 bots[i].LoadGame(graphics, content);
                 // The bot's XML node may be null here when the position was random, so LoadLevel
                 // has to accept a null node.
-                this.bots[i].spawnTerrainHeight = this.terrain.collisionHeightData[botX, botZ];
+                this.bots[i].spawnTerrainHeight = this.terrain.collisionHeightData[Math.Min(botX, Terrain.collisionMapSize - 1), Math.Min(botZ, Terrain.collisionMapSize - 1)];
                 this.bots[i].LoadLevel(graphics, content, botNodeList[i]);
                 this.bots[i].intelligence = GameFlow.botIntelligence;
                 // Bots spawn 500 units above the terrain height and fall to the ground.
@@ -427,9 +428,8 @@ namespace ElementalGame
 
             this.lastGetDrawList = new List<Vector3>(4);
 
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < humans.Count; i++)
             {
-                // This reads humans[0] to humans[3], so it assumes at least four humans exist.
                 this.lastGetDrawList.Add(humans[i].mass.currentPosition + Vector3.Zero);
             }
         }
@@ -568,7 +568,16 @@ namespace ElementalGame
         {
             XmlNode node = null;
 
-            // Each shot takes a fresh mass from the shared pool and advances the iterator.
+            // Each shot takes a fresh mass from the shared pool and advances the iterator. Once the
+            // pool is used up, a shot takes a mass that was cleared for reuse, or is not fired when
+            // every mass is in use.
+            if (darkMatterIterator >= darkMatterCount || darkMatter[darkMatterIterator].gameObjectPointer != null)
+                darkMatterIterator = darkMatter.FindIndex(mass => mass.gameObjectPointer == null);
+            if (darkMatterIterator < 0)
+            {
+                darkMatterIterator = darkMatterCount;
+                return;
+            }
             particle = new Particle(darkMatter[darkMatterIterator++]);
             particle.particleType = type;
 

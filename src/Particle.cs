@@ -376,7 +376,7 @@ namespace ElementalGame
             // once nothing more changes.
             if (this.mass.energy > 0)
                 this.mass.ChangeEnergy(-.001f);
-            else if (particle.mass.energy < 0)
+            else if (this.mass.energy < 0)
                 this.mass.ChangeEnergy(.001f);
             else
                 this.mass.isChanging = false;

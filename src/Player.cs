@@ -208,7 +208,7 @@ namespace ElementalGame
         // Called any time to load model configurations (2 characters for shadow mapping)
         public void LoadXML(ContentManager content, ModelManager modelManager, XmlNode node)
         {
-            metaHuman.effect = content.Load<Effect>("Shaders/ElementalGPU");
+            effect = content.Load<Effect>("Shaders/ElementalGPU");
 
             // Model Changes
             modelManager.AddNewModel("Player",
@@ -217,7 +217,7 @@ namespace ElementalGame
                 content.Load<Model>("_models/adams"),
                 content.Load<Texture2D>("_textures/adams"),
                 content.Load<Texture2D>("_textures/adams"),
-                metaHuman.effect);
+                effect);
         }
 
         // Load resources
@@ -671,9 +671,8 @@ namespace ElementalGame
             SetDiffuseAlpha((int)(health / 100 * 235) + 20  );
 
             effect.Parameters["modelTexture1"].SetValue(textureList[0]);
-            // Index 5 is the air shield texture slot filled in LoadLevel. Index 1 holds the bump
-            // map.
-            effect.Parameters["bumpTexture1"].SetValue(textureList[5]);
+            // Index 1 holds the bump map.
+            effect.Parameters["bumpTexture1"].SetValue(textureList[1]);
 
             effect.Parameters["LightWorldViewProj1"].SetValue(matrix * Renderer.lightView1 * Renderer.lightProj);
             effect.Parameters["LightWorldViewProj2"].SetValue(matrix * Renderer.lightView2 * Renderer.lightProj);

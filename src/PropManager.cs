@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
@@ -53,10 +54,10 @@ namespace ElementalGame
                     prop.mass.gameObjectPointer = prop;
                     prop.propType = type;
                     prop.propSubType = type;
-                    x = float.Parse(childNode.Attributes["x"].Value);
-                    y = float.Parse(childNode.Attributes["y"].Value);
-                    z = float.Parse(childNode.Attributes["z"].Value);
-                    prop.mass.scale = float.Parse(childNode.Attributes["scale"].Value);
+                    x = float.Parse(childNode.Attributes["x"].Value, CultureInfo.InvariantCulture);
+                    y = float.Parse(childNode.Attributes["y"].Value, CultureInfo.InvariantCulture);
+                    z = float.Parse(childNode.Attributes["z"].Value, CultureInfo.InvariantCulture);
+                    prop.mass.scale = float.Parse(childNode.Attributes["scale"].Value, CultureInfo.InvariantCulture);
                     prop.mass.currentPosition = new Vector3(x, y, z);
                     prop.mass.isMoving = true;
                     // An "object" node registers its models under the shared type name "object",
@@ -115,11 +116,9 @@ namespace ElementalGame
                                     prop.mass.SetPosition(new Vector3(indexX*Terrain.terrainScaleFactor, 300, indexZ*Terrain.terrainScaleFactor), new Vector3(indexX * Terrain.terrainScaleFactor, 300, (indexZ * Terrain.terrainScaleFactor) - 1));
                                         // Random yaw anywhere in a full turn, 0 to 2π.
                                         prop.mass.Rotate(0, (float)((double)Math.PI * 2 * rand.NextDouble()));
-                                    // The cast truncates, so scale is a whole number from 0 up to
-                                    // maxScale - 1 (for example maxScale 5 gives 0 to 4); a prop
-                                    // can get scale 0.
-                                    prop.mass.scale = (int)(float.Parse(mapNode.Attributes["maxScale"].Value) * rand.NextDouble());
-                                    prop.mass.mass = float.Parse(mapNode.Attributes["mass"].Value);
+                                    // Scale is drawn from 0 up to maxScale.
+                                    prop.mass.scale = (float)(float.Parse(mapNode.Attributes["maxScale"].Value, CultureInfo.InvariantCulture) * rand.NextDouble());
+                                    prop.mass.mass = float.Parse(mapNode.Attributes["mass"].Value, CultureInfo.InvariantCulture);
                                     prop.mass.isMoving = true;
 
                                     // Models are loaded once per subtype; later props of the same

@@ -48,6 +48,23 @@ namespace ElementalGame
         public void Draw(GraphicsDevice graphicsDevice, SpriteBatch spriteBatch, ObjectLibrary objectLibrary, List<Viewport> viewportList)
         {
             objectLibrary.GetDrawObjects();
+            // The light's eye position is read from the first row of the light info matrix
+            // (M11..M13).
+            Vector3 cameraPosition1 = new Vector3((float)ObjectLibrary.lightInfo1.M11, (float)ObjectLibrary.lightInfo1.M12, (float)ObjectLibrary.lightInfo1.M13);
+            // The light aims at a quarter of the terrain extent on X and Z. With a 256-vertex
+            // map at scale 4 (extent 1024), that is (256, 0, 256).
+            Vector3 lightTarget1 = new Vector3(Terrain.vertexMapSize * Terrain.terrainScaleFactor / 4.0f, 0, Terrain.vertexMapSize * Terrain.terrainScaleFactor / 4.0f);
+            Vector3 cameraPosition2 = new Vector3((float)ObjectLibrary.lightInfo2.M11, (float)ObjectLibrary.lightInfo2.M12, (float)ObjectLibrary.lightInfo2.M13);
+            // The second light aims at three quarters along X and a quarter along Z of the
+            // same extent, for example (768, 0, 256).
+            Vector3 lightTarget2 = new Vector3(Terrain.vertexMapSize * Terrain.terrainScaleFactor * 3.0f / 4.0f, 0, Terrain.vertexMapSize * Terrain.terrainScaleFactor / 4.0f);
+
+            // Both light views take their up vector from humans[0], so at least one human must
+            // exist.
+            lightView1 = Matrix.CreateLookAt(cameraPosition1, lightTarget1, objectLibrary.humans[0].mass.upVector);
+            lightView2 = Matrix.CreateLookAt(cameraPosition2, lightTarget2, objectLibrary.humans[0].mass.upVector);
+            lightProj = Matrix.CreatePerspectiveFieldOfView(MathHelper.PiOver2, (float)ElementalGame.defaultViewport.Width / ElementalGame.defaultViewport.Height, 0.3f, 100000.0f);
+
             if (ElementalGame.enableShadowMap1)
             {
                 graphicsDevice.SetRenderTarget(0, shadowMapTarget1);
@@ -59,23 +76,6 @@ namespace ElementalGame
                 AAEffect.Parameters["zMaxDepth"].SetValue(ObjectLibrary.zMaxDepth);
                 graphicsDevice.Clear(Color.TransparentBlack);
 
-                // The light's eye position is read from the first row of the light info matrix
-                // (M11..M13).
-                Vector3 cameraPosition1 = new Vector3((float)ObjectLibrary.lightInfo1.M11, (float)ObjectLibrary.lightInfo1.M12, (float)ObjectLibrary.lightInfo1.M13);
-                // The light aims at a quarter of the terrain extent on X and Z. With a 256-vertex
-                // map at scale 4 (extent 1024), that is (256, 0, 256).
-                Vector3 lightTarget1 = new Vector3(Terrain.vertexMapSize * Terrain.terrainScaleFactor / 4.0f, 0, Terrain.vertexMapSize * Terrain.terrainScaleFactor / 4.0f);
-                Vector3 cameraPosition2 = new Vector3((float)ObjectLibrary.lightInfo2.M11, (float)ObjectLibrary.lightInfo2.M12, (float)ObjectLibrary.lightInfo2.M13);
-                // The second light aims at three quarters along X and a quarter along Z of the
-                // same extent, for example (768, 0, 256).
-                Vector3 lightTarget2 = new Vector3(Terrain.vertexMapSize * Terrain.terrainScaleFactor * 3.0f / 4.0f, 0, Terrain.vertexMapSize * Terrain.terrainScaleFactor / 4.0f);
-
-                // Both light views take their up vector from humans[0], so at least one human must
-                // exist.
-                lightView1 = Matrix.CreateLookAt(cameraPosition1, lightTarget1, objectLibrary.humans[0].mass.upVector);
-                lightView2 = Matrix.CreateLookAt(cameraPosition2, lightTarget2, objectLibrary.humans[0].mass.upVector);
-                lightProj = Matrix.CreatePerspectiveFieldOfView(MathHelper.PiOver2, (float)ElementalGame.defaultViewport.Width / ElementalGame.defaultViewport.Height, 0.3f, 100000.0f);
-
                 // DrawShadow reads the static lightView, so it must be set before each DrawShadow
                 // call.
                 Renderer.lightView = lightView1;
@@ -85,8 +85,8 @@ namespace ElementalGame
                 shadowMap1 = shadowMapTarget1.GetTexture();
                 AAEffect.Parameters["shadowTexture1"].SetValue(shadowMap1);
             }
-            // The second shadow map reuses lightView2 and lightProj from the first block. If map 1
-            // is disabled, these keep whatever values they held last.
+            // The second shadow map uses lightView2 and lightProj, computed above whether or not
+            // map 1 is enabled.
             if (ElementalGame.enableShadowMap2)
             {
                 graphicsDevice.SetRenderTarget(0, shadowMapTarget2);

@@ -385,9 +385,9 @@ namespace ElementalGame
             
             // The upper limit is clamped to vertexMapSize-2, not -1, so the last row and column
             // are never raised.
-            if (maxX >= vertexMapSize) maxX = vertexMapSize - 2;
+            if (maxX >= vertexMapSize - 1) maxX = vertexMapSize - 2;
             if (minX < 0) minX = 0;
-            if (maxZ >= vertexMapSize) maxZ = vertexMapSize - 2;
+            if (maxZ >= vertexMapSize - 1) maxZ = vertexMapSize - 2;
             if (minZ < 0) minZ = 0;
 
             
@@ -475,8 +475,9 @@ namespace ElementalGame
             Vector3 v1 = new Vector3();
             Vector3 v2 = new Vector3();
 
-            // Negative coordinates are ignored, but no upper bound is checked before indexing.
-            if (lookAtPoint.X >= 0 && lookAtPoint.Z >= 0)
+            // Coordinates off the map, or on its last row or column, are ignored, as the radius
+            // edit never raises those.
+            if (lookAtPoint.X >= 0 && lookAtPoint.Z >= 0 && lookAtPoint.X < vertexMapSize - 1 && lookAtPoint.Z < vertexMapSize - 1)
             {
                 vertices[(int)lookAtPoint.Z + ((int)lookAtPoint.X * vertexMapSize)].Position.Y += 10 * modFactor;
                 vertices[(int)lookAtPoint.Z + ((int)lookAtPoint.X * vertexMapSize)].Normal = new Vector3(0, 0, 0);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 
 using System.Xml;
 using System.Xml.Serialization;
@@ -111,7 +112,6 @@ namespace ElementalGame
             }
             catch 
             {  
-                return;
             }
 
             //set all values for the the system settings menu to the value given in the system settings xml
@@ -278,6 +278,10 @@ namespace ElementalGame
 
         static public void LoadLevel(string xmlFileName, ObjectLibrary objectLibrary)
         {
+            // Nothing is kept from the level loaded before.
+            terrainNode = physicsNode = skyNode = fogNode = portalNode = musicNode = propsNode = particlesNode = gpuObjectNode = null;
+            humanNodes = new XmlNode[4];
+            botNodes = null;
 
             //load in the xml level
             try
@@ -342,7 +346,7 @@ namespace ElementalGame
                                         int tmp = int.Parse(humNode.Attributes["id"].Value);
                                         humanNodes[tmp] = humNode;
                                     }
-                                    catch { return; }
+                                    catch { throw; }
                                 }
                             }
 
@@ -366,7 +370,7 @@ namespace ElementalGame
                                         int tmp = int.Parse(botNode.Attributes["id"].Value);
                                         botNodes[tmp] = botNode;
                                     }
-                                    catch { return; }
+                                    catch { throw; }
 
                                 }
                             }
@@ -385,27 +389,27 @@ namespace ElementalGame
                 }
 
             }
-            catch { return; }
+            catch { throw; }
 
 
             //now set the gravity and friction given in the level xml
             if (physicsNode != null)
             {
-                Mass.gravityForce = float.Parse(physicsNode.Attributes["gravity"].Value);
+                Mass.gravityForce = float.Parse(physicsNode.Attributes["gravity"].Value, CultureInfo.InvariantCulture);
                 Mass.accelDueToGravity = new Vector3(0f, Mass.gravityForce, 0f);
                 PlayerSettings.JUMP_CONSTANT = Mass.gravityForce;   //only give enough force to jump up with gravity in tact
                 PlayerSettings.IN_AIR_JUMP_CONSTANT = PlayerSettings.JUMP_CONSTANT * 1.5f; ;
-                LevelSettings.TERRAIN_FRICTION   = float.Parse(physicsNode.Attributes["friction"].Value);
+                LevelSettings.TERRAIN_FRICTION   = float.Parse(physicsNode.Attributes["friction"].Value, CultureInfo.InvariantCulture);
             }
 
             if (fogNode != null)
             {
-                LevelSettings.fogDensity = float.Parse(fogNode.Attributes["density"].Value);
-                LevelSettings.zMaxDepth = float.Parse(fogNode.Attributes["depth"].Value);
-                LevelSettings.fogColor[0] = float.Parse(fogNode.Attributes["red"].Value);
-                LevelSettings.fogColor[1] = float.Parse(fogNode.Attributes["green"].Value);
-                LevelSettings.fogColor[2] = float.Parse(fogNode.Attributes["blue"].Value);
-                LevelSettings.fogColor[3] = float.Parse(fogNode.Attributes["alpha"].Value);
+                LevelSettings.fogDensity = float.Parse(fogNode.Attributes["density"].Value, CultureInfo.InvariantCulture);
+                LevelSettings.zMaxDepth = float.Parse(fogNode.Attributes["depth"].Value, CultureInfo.InvariantCulture);
+                LevelSettings.fogColor[0] = float.Parse(fogNode.Attributes["red"].Value, CultureInfo.InvariantCulture);
+                LevelSettings.fogColor[1] = float.Parse(fogNode.Attributes["green"].Value, CultureInfo.InvariantCulture);
+                LevelSettings.fogColor[2] = float.Parse(fogNode.Attributes["blue"].Value, CultureInfo.InvariantCulture);
+                LevelSettings.fogColor[3] = float.Parse(fogNode.Attributes["alpha"].Value, CultureInfo.InvariantCulture);
             }
         }
 
@@ -458,7 +462,7 @@ namespace ElementalGame
                                 newPlayerModel.modelPath = li.Attributes["modelFile"].Value;
                                 newPlayerModel.texPath = li.Attributes["texFile"].Value;
                                 newPlayerModel.bumpPath = li.Attributes["bumpFile"].Value;
-                                newPlayerModel.scale = float.Parse(li.Attributes["scale"].Value);
+                                newPlayerModel.scale = float.Parse(li.Attributes["scale"].Value, CultureInfo.InvariantCulture);
                                 playerInfo.Add(newPlayerModel);
 
 

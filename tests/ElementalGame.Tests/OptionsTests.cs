@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Xunit;
 
@@ -40,6 +41,27 @@ namespace ElementalGame.Tests
 
             GameRun run = new GameRun().Run(Script(ToMatch, musicOff, ToExit));
             Assert.Contains("<MusicEnabled value=\"No\" />", File.ReadAllText(run.SettingsFile));
+
+            // Started with music off, the level song was never played: switching music on plays it.
+            run = new GameRun();
+            File.WriteAllText(run.SettingsFile, File.ReadAllText(run.SettingsFile).Replace("<MusicEnabled value=\"Yes\"", "<MusicEnabled value=\"No\""));
+            run.Run(Script(ToMatch, new[] { "Enter", "" }, Down(7), new[] { "Left", "", "Enter", "", "*3" }));
+            Assert.True(ElementalGame.music);
+            Assert.EndsWith("cue EarthTheme\n", run.Output);
+            Assert.True(((List<Cue>)typeof(Audio).GetField("music", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))[0].IsPlaying);
+        }
+
+        [Fact]
+        public void SecondShadowMapAloneGetsItsLightView()
+        {
+            GameRun run = new GameRun();
+            File.WriteAllText(run.SettingsFile, File.ReadAllText(run.SettingsFile).Replace("<EnableShadowMap1 value=\"Yes\"", "<EnableShadowMap1 value=\"No\""));
+            Renderer.lightView2 = Renderer.lightProj = new Matrix();
+            run.Run(Script(ToMatch, new[] { "*3" }));
+
+            Assert.False(ElementalGame.enableShadowMap1);
+            Assert.Equal(1f, Renderer.lightView2.M44);
+            Assert.NotEqual(0f, Renderer.lightProj.M11);
         }
 
         [Fact]

@@ -25,7 +25,7 @@ namespace ElementalGame.Tests
         }
 
         // A copy of the data with pieces of the Earth level replaced: each text, then its replacement.
-        private static GameRun WithEarth(params string[] fromTo)
+        internal static GameRun WithEarth(params string[] fromTo)
         {
             GameRun run = new GameRun();
             string earth = Path.Combine(run.Folder, "_xml", "Earth.xml");
@@ -131,6 +131,31 @@ namespace ElementalGame.Tests
         }
 
         [Fact]
+        public void TerrainModOnTheLastRowLeavesNoVertexWithoutANormal()
+        {
+            // A look-at point on the map's last row, as a player at the edge gets, with radius 0.
+            Terrain terrain = Play().Flow.objectLibrary.terrain;
+            int last = Terrain.vertexMapSize - 1;
+            terrain.ModifyTerrain(1, new Vector3(last, 0, 64), 0);
+
+            for (int x = last - 1; x <= last; x++)
+                Assert.Equal(1f, terrain.vertices[64 + x * Terrain.vertexMapSize].Normal.Length(), 3);
+        }
+
+        [Fact]
+        public void PadRumbleFromTerrainModificationWearsOffToNothing()
+        {
+            // Player 1 also holds pad 1. Each frame of the full trigger in terrain mode adds a full
+            // pulse on the right motor, more than the motor's cap once they overlap.
+            GameRun run = new GameRun().Run("Pad1 Enter", "", "Enter", "", "Enter", "", "", "Enter", "", "*30", "LeftShift", "", "*10 Pad1.RightTrigger=1", "*12");
+
+            Human human = run.Flow.objectLibrary.humans[0];
+            Assert.Equal(GameController.ControllerType.PC_AND_XBOX, human.playerController.playerControllerType);
+            Assert.True(human.terrainModEnabled);
+            Assert.Equal(0f, human.rightRumbleAmount);
+        }
+
+        [Fact]
         public void EarthShotsFromPlayerOneKillBotAndCreditTheKill()
         {
             // Human 0 starts at (256, 256) facing the map centre; bot 0 drops in on that line.
@@ -145,6 +170,29 @@ namespace ElementalGame.Tests
             Assert.Equal(0f, library.bots[0].health);
             Assert.Equal(0, library.bots[0].killedBy);
             Assert.Equal(1, library.humans[0].kills);
+        }
+
+        [Fact]
+        public void ShotsPastTheEndOfTheMassPoolDoNotStopTheMatch()
+        {
+            // The pool is cut to what the level takes plus two masses, then player 1 fires five shots.
+            Play();
+            int levelMasses = ObjectLibrary.darkMatterIterator;
+            GameRun run = new GameRun();
+            ObjectLibrary.darkMatter = null;
+            ObjectLibrary.darkMatterCount = levelMasses + 2;
+            try
+            {
+                run.Run(Match(new string[0], "*30", "*150 MouseLeft"));
+
+                Assert.Equal(ElementalGame.GameState.GAME_MODE, ElementalGame.gameState);
+                Assert.Equal(levelMasses + 2, ObjectLibrary.darkMatter.Count);
+            }
+            finally
+            {
+                // The pool outlives a run; the next one builds it again at full size.
+                ObjectLibrary.darkMatter = null;
+            }
         }
 
         [Fact]
@@ -179,6 +227,8 @@ namespace ElementalGame.Tests
             Assert.True((library.bots[0].mass.currentPosition - library.humans[0].mass.currentPosition).Length() < 150);
             Assert.True(library.humans[0].health < 100);
             Assert.Equal(ElementalGame.GameState.GAME_MODE, ElementalGame.gameState);
+            // The bot, drawn last in player 1's view, lights its model with its bump map.
+            Assert.Same(library.bots[0].textureList[1], library.bots[0].effect.Parameters["bumpTexture1"].Value);
         }
 
         [Fact]
@@ -220,6 +270,19 @@ namespace ElementalGame.Tests
             Assert.Equal("Player 1 Wins!", GameOverLine(0).GetTitle());
             Assert.Equal("Player 2 Kills = 0", GameOverLine(3).GetTitle());
             Assert.Equal(ElementalGame.GameState.GAME_SETUP, ElementalGame.gameState);
+        }
+
+        [Fact]
+        public void LastManStandingNamesTheBotsWhenEveryHumanDiesFirst()
+        {
+            // Two bots; crushing gravity kills both players as they land, while the bots, which
+            // drop from higher up, still fall.
+            GameRun run = WithEarth("gravity=\"-400.0\"", "gravity=\"-2400000.0\"")
+                .Run(TwoPlayerMatch(new[] { "Right", "", "Right", "", "Down", "", "Right", "", "Right", "" }, "*20"));
+
+            Assert.Equal(2, run.Flow.objectLibrary.bots.Count);
+            Assert.Equal(ElementalGame.GameState.GAME_OVER, ElementalGame.gameState);
+            Assert.Equal("Bots Win!", GameOverLine(0).GetTitle());
         }
 
         [Fact]

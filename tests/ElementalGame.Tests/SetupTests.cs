@@ -1,4 +1,7 @@
+using System;
+using System.Globalization;
 using System.IO;
+using System.Xml;
 using Xunit;
 
 namespace ElementalGame.Tests
@@ -19,6 +22,9 @@ namespace ElementalGame.Tests
             Assert.Equal(2, GameFlow.maxNumberOfKills);
             Assert.Equal(2, GameFlow.numberOfBots);
             Assert.Equal(7, GameFlow.botIntelligence);
+            // A slider's ratio runs from 0 at the field's minimum (1 here) to 1 at its maximum (10).
+            Assert.Equal(1 / 9f, ((GameMenuValueInput)menu.GetMenuElement("Max kills:")).GetValueRatio(), 5);
+            Assert.Equal(6 / 9f, ((GameMenuValueInput)menu.GetMenuElement("Bot intelligence:")).GetValueRatio(), 5);
             Assert.Equal(ElementalGame.GameState.LEVEL_SETUP, ElementalGame.gameState);
             Assert.Equal("Map: Earth", ElementalGame.menuSystem.levelSetup.GetMapNameLabel().GetTitle());
             Assert.Equal("Rolling green hills scattered with trees.", ElementalGame.menuSystem.levelSetup.GetDescriptionLabel().GetTitle());
@@ -43,7 +49,18 @@ namespace ElementalGame.Tests
             Assert.Equal("Map: Air", ElementalGame.menuSystem.levelSetup.GetMapNameLabel().GetTitle());
             Assert.Equal(-250f, Mass.gravityForce);
 
-            run = new GameRun().Run("Enter", "", "Enter", "", "Up", "", "Up", "", "Enter", "", "");
+            // The level file's numbers are read the same under a locale with a decimal comma.
+            run = new GameRun();
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                run.Run("Enter", "", "Enter", "", "Up", "", "Up", "", "Enter", "", "");
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
             ObjectLibrary library = run.Flow.objectLibrary;
             Assert.Equal(ElementalGame.GameState.PLAYER_SETUP, ElementalGame.gameState);
             Assert.Equal("Water", library.levelName);
@@ -53,6 +70,22 @@ namespace ElementalGame.Tests
             Assert.Equal(384f, library.humans[0].mass.currentPosition.Z);
             Assert.Equal(896f, library.humans[1].mass.currentPosition.X);
             Assert.EndsWith("cue WaterTheme\n", run.Output);
+            Assert.Equal(-350f, Mass.gravityForce);
+            Assert.Equal(0.0003f, ObjectLibrary.fogDensity);
+            // Props placed from the location map get any scale up to maxScale, not whole numbers.
+            Assert.Contains(library.propManager.props, prop => prop.propType == "tree" && prop.mass.scale != (int)prop.mass.scale);
+        }
+
+        [Theory]
+        [InlineData("<level name=\"Earth\">", "<level name=\"Earth\"", typeof(XmlException))]
+        [InlineData("<human id=\"3\"", "<human id=\"7\"", typeof(IndexOutOfRangeException))]
+        public void BrokenLevelFileFailsItsLoad(string from, string to, Type error)
+        {
+            // The error stops the run where the level is read, not in a later frame that finds the
+            // level half built.
+            GameRun run = PlayTests.WithEarth(from, to);
+
+            Assert.IsType(error, Record.Exception(() => run.Run("Enter", "", "Enter", "", "Enter", "", "", "Enter", "", "*5")));
         }
 
         [Fact]
