@@ -158,9 +158,11 @@ namespace ElementalGame.Tests
         [Fact]
         public void EarthShotsFromPlayerOneKillBotAndCreditTheKill()
         {
-            // Human 0 starts at (256, 256) facing the map centre; bot 0 drops in on that line.
+            // Human 0 starts at (256, 256) facing the map centre; bot 0 drops in on that line. The
+            // bot then wanders at random, so it has health for two hits of the heaviest particle.
             GameRun run = WithEarth("<bot id=\"0\" startx=\"0.5\" startz=\"0.125\" />", "<bot id=\"0\" startx=\"0.3\" startz=\"0.3\" />");
-            // Last man standing with one bot, then the heaviest particle (3 hits kill) and fire.
+            AI.AI_MAX_HEALTH = 50;
+            // Last man standing with one bot, then the heaviest particle and fire.
             run.Run("Enter", "", "Down", "", "Down", "", "Right", "", "Up", "", "Up", "", "Right", "", "Right", "",
                 "Enter", "", "Enter", "", "", "Enter", "", "*90 F1 D3", "*240 MouseLeft");
 
