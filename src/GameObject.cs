@@ -1,33 +1,76 @@
-/*
- * Defines the states an AI-driven object can be in: what it is doing overall and, while attacking,
- * how it pursues the player.
- */
+using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
+using System.Xml;
 
 namespace ElementalGame
 {
-    /// <summary>
-    /// Overall behaviour of an AI object.
-    /// </summary>
-    public enum AIState
-    {
-        IDLE,           // idle
-        GOTO,           // go to secified location
-        ATTACK,         // is in attack mode, follow the player until player is reached or is dead
-        START_EVADE,    // if player attacked this object, move start the a move away state
-        EVADE,          // is currently in a moving away state
-        SEARCH_MODE,    // is in a search mode
-    };
-    /// <summary>
-    /// How an attacking object treats the player; NONE when no attack style applies.
-    /// </summary>
-    public enum AIAttackState
-    {
-        PURSUE,         // stay a medium distance away, keep attacking until attacked or is dead
-        DESTROY,        // chase down player until player is dead
-        NONE,
-    };
-    
+	/// <summary>
+	/// Contract every world object meets so the level loader, update loop and renderer can treat
+	/// them alike; LoadGame takes no level data, LoadLevel reads one XmlNode.
+	/// </summary>
+	public interface GameObject
+	{
+		Mass mass
+		{ 
+			get;
+			set;
+		}
+
+		Model model
+		{ 
+			get;
+			set;
+		}
+
+		Effect effect
+		{ 
+			get;
+			set;
+		}
+
+		BasicEffect basicEffect
+		{ 
+			get;
+			set;
+		}
+
+		Matrix matrix
+		{ 
+			get;
+			set;
+		}
+
+		BoundingSphere boundingSphere
+		{ 
+			get;
+			set;
+		}
+
+		List<Texture2D> textureList
+		{ 
+			get;
+			set;
+		}
+
+		
+		string objectModelName
+		{ 
+			get;
+			set;
+		}
+		
+		void LoadGame( GraphicsDeviceManager graphics, ContentManager content );
+		void LoadLevel( GraphicsDeviceManager graphics, ContentManager content, XmlNode node ); 
+		void Update( ObjectLibrary objectLibrary, float dt);
+		void DrawShadow( GraphicsDevice graphicsDevice, ModelManager modelManager );
+		/// <summary>
+		/// Receives the view frustum alongside the camera matrices, so each object can test its own
+		/// bounds against it before drawing.
+		/// </summary>
+		void Draw( GraphicsDevice graphicsDevice, Matrix matrixModelView, Matrix matrixProjection, BoundingFrustum viewFrustum, ModelManager modelManager );
+		
+	
+	}
 }
