@@ -223,10 +223,10 @@ namespace ElementalGame
                                     //Try to interact...
                                     //If true, the second particle was merged into the first and removed
                                     Mass outerMass = oldDynamicList[i];
-                                    bool test = ParticleInteraction(oldDynamicList[i], checkMass);
+                                    bool merged = ParticleInteraction(oldDynamicList[i], checkMass);
                                     // A merged particle that lay later in the list leaves this slot
                                     // holding the outer mass, so there is nothing to step back over.
-                                    if (test == true && !(i < oldDynamicList.Count && oldDynamicList[i] == outerMass))
+                                    if (merged == true && !(i < oldDynamicList.Count && oldDynamicList[i] == outerMass))
                                     {
                                         // After a removal the index may now be past the end; in
                                         // that case step back before the terrain test so the last

@@ -96,8 +96,8 @@ namespace ElementalGame {
         protected override void Initialize() {
             int gameWidth;
             int gameHeight;
-            DisplayMode dpiInfo = graphics.GraphicsDevice.DisplayMode;
-            gameWidth = dpiInfo.Width;
+            DisplayMode displayMode = graphics.GraphicsDevice.DisplayMode;
+            gameWidth = displayMode.Width;
             gameHeight = graphics.GraphicsDevice.DisplayMode.Height;
             jiggler = Stopwatch.StartNew();
 

@@ -82,8 +82,8 @@ namespace ElementalGame
 		public ControllerType playerControllerType = ControllerType.NONE;
 
 		//DPad and analog stick deltas
-		private Stopwatch dpadVerticalDelayTimer = new Stopwatch();
-		private Stopwatch dpadHorizontalDelayTimer = new Stopwatch();
+		private Stopwatch thermalChangeDelayTimer = new Stopwatch();
+		private Stopwatch massChangeDelayTimer = new Stopwatch();
 
 
 		/// <summary>
@@ -102,8 +102,8 @@ namespace ElementalGame
 			startInputReleased = true;
 			backInputReleased = true;
 			hijackKeyInputReleased = true;
-			dpadHorizontalDelayTimer = new Stopwatch();
-			dpadVerticalDelayTimer = new Stopwatch();
+			massChangeDelayTimer = new Stopwatch();
+			thermalChangeDelayTimer = new Stopwatch();
 		}
 
 		/// <summary>
@@ -145,8 +145,8 @@ namespace ElementalGame
 			backInputReleased = true;
 			hijackKeyInputReleased = true;
 			// The timers start running here, so the first amount change is accepted at once.
-			dpadHorizontalDelayTimer = Stopwatch.StartNew();
-			dpadVerticalDelayTimer = Stopwatch.StartNew();
+			massChangeDelayTimer = Stopwatch.StartNew();
+			thermalChangeDelayTimer = Stopwatch.StartNew();
 		}
 
 		//A function for testing purpose and pressing specific keys
@@ -405,70 +405,70 @@ namespace ElementalGame
 		//A function to handle switching between mass Modification amounts
 		public int GetMassChangeDelta ()
 		{
-			int turnAmount = 0;
+			int changeAmount = 0;
 			// Holding a bound input repeats at most once every 100 ms, giving about 10 steps of 5
 			// per second.
-			if (dpadHorizontalDelayTimer.ElapsedMilliseconds >= 100) {
+			if (massChangeDelayTimer.ElapsedMilliseconds >= 100) {
 				if (playerControllerType == ControllerType.PC_ONLY || playerControllerType == ControllerType.PC_AND_XBOX) {
 					if (keyboardState.IsKeyDown (Keys.D3) || keyboardState.IsKeyDown (Keys.Up)) {
-						turnAmount += 5;
-						dpadHorizontalDelayTimer = Stopwatch.StartNew ();
+						changeAmount += 5;
+						massChangeDelayTimer = Stopwatch.StartNew ();
 					} else if (keyboardState.IsKeyDown (Keys.D4) || keyboardState.IsKeyDown (Keys.Down)) {
-						turnAmount -= 5;
-						dpadHorizontalDelayTimer = Stopwatch.StartNew ();
+						changeAmount -= 5;
+						massChangeDelayTimer = Stopwatch.StartNew ();
 					}
 					// This is an assignment, not an addition, so a wheel step replaces the key
 					// step from this frame. Example: a wheel change of 240 gives (int)2.4 = 2
 					// steps, or 10. The leftover 40 is dropped because the baseline moves to the
 					// current value.
 					if (Math.Abs (mouseState.ScrollWheelValue - lastMouseWheelPos) >= 100) {
-						turnAmount = (int)((mouseState.ScrollWheelValue - lastMouseWheelPos) / 100.0f) * 5;
+						changeAmount = (int)((mouseState.ScrollWheelValue - lastMouseWheelPos) / 100.0f) * 5;
 						lastMouseWheelPos = mouseState.ScrollWheelValue;
-						dpadHorizontalDelayTimer = Stopwatch.StartNew ();
+						massChangeDelayTimer = Stopwatch.StartNew ();
 					}
 				}
 
 				// With PC_AND_XBOX a key and the D-pad held together add up to 10 in one step.
 				if (playerControllerType == ControllerType.XBOX_ONLY || playerControllerType == ControllerType.PC_AND_XBOX) {
 					if (gamePadState.DPad.Up == ButtonState.Pressed) {
-						turnAmount += 5;
-						dpadHorizontalDelayTimer = Stopwatch.StartNew ();
+						changeAmount += 5;
+						massChangeDelayTimer = Stopwatch.StartNew ();
 					} else if (gamePadState.DPad.Down == ButtonState.Pressed) {
-						turnAmount -= 5;
-						dpadHorizontalDelayTimer = Stopwatch.StartNew ();
+						changeAmount -= 5;
+						massChangeDelayTimer = Stopwatch.StartNew ();
 					}
 				}
 			}
-			return turnAmount;
+			return changeAmount;
 		}
 
 		//A function to handle switching between amounts of thermal Modification per tick
 		public int GetThermalChangeDelta ()
 		{
-			int turnAmount = 0;
+			int changeAmount = 0;
 			// Works the same way as GetMassChangeDelta: 100 ms repeat, steps of 5, and a key plus
 			// the D-pad can add up to 10.
-			if (dpadVerticalDelayTimer.ElapsedMilliseconds >= 100) {
+			if (thermalChangeDelayTimer.ElapsedMilliseconds >= 100) {
 				if (playerControllerType == ControllerType.PC_ONLY || playerControllerType == ControllerType.PC_AND_XBOX) {
 					if (keyboardState.IsKeyDown (Keys.D1) || keyboardState.IsKeyDown (Keys.Left)) {
-						turnAmount -= 5;
-						dpadVerticalDelayTimer = Stopwatch.StartNew ();
+						changeAmount -= 5;
+						thermalChangeDelayTimer = Stopwatch.StartNew ();
 					} else if (keyboardState.IsKeyDown (Keys.D2) || keyboardState.IsKeyDown (Keys.Right)) {
-						turnAmount += 5;
-						dpadVerticalDelayTimer = Stopwatch.StartNew ();
+						changeAmount += 5;
+						thermalChangeDelayTimer = Stopwatch.StartNew ();
 					}
 				}
 				if (playerControllerType == ControllerType.XBOX_ONLY || playerControllerType == ControllerType.PC_AND_XBOX) {
 					if (gamePadState.DPad.Left == ButtonState.Pressed) {
-						turnAmount -= 5;
-						dpadVerticalDelayTimer = Stopwatch.StartNew ();
+						changeAmount -= 5;
+						thermalChangeDelayTimer = Stopwatch.StartNew ();
 					} else if (gamePadState.DPad.Right == ButtonState.Pressed) {
-						turnAmount += 5;
-						dpadVerticalDelayTimer = Stopwatch.StartNew ();
+						changeAmount += 5;
+						thermalChangeDelayTimer = Stopwatch.StartNew ();
 					}
 				}
 			}
-			return turnAmount;
+			return changeAmount;
 		}
 
 		//A function to handle jumping

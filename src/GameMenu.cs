@@ -268,8 +268,8 @@ namespace ElementalGame
 
         public void Draw(SpriteBatch spriteBatch)
         {
-            // Despite its name, drawx is the running vertical position, starting at the menu's Y.
-            float drawx = position.Y;
+            // The running vertical position, starting at the menu's Y.
+            float drawY = position.Y;
             int width = 0;
             // Layout numbers are authored for a 1280x1024 window; at 640x512 both scales are 0.5.
             float scalex = ElementalGame.GAME_WINDOW_WIDTH / 1280f;
@@ -283,7 +283,7 @@ namespace ElementalGame
                 spriteBatch);
 
                 // The title takes one extra 20-pixel row before the first element.
-                drawx += 20;
+                drawY += 20;
             }
 
             for (int count = 0; count < menuElements.Count; count++)
@@ -291,17 +291,17 @@ namespace ElementalGame
                 if (menuElements[count].isVisible())
                 {
                     // Each visible element advances one 20-pixel row; hidden ones take no space.
-                    drawx += 20;
+                    drawY += 20;
 
                     // Draw the menu text
                     if (count == activeElementIndex)
-                        TextWriter.MeadBold16.Draw(position.X, drawx,
+                        TextWriter.MeadBold16.Draw(position.X, drawY,
                         menuElements[count].GetTitle(),
                         Alignment.Left,
                         Color.Red,
                         spriteBatch);
                     else
-                        TextWriter.MeadBold16.Draw(position.X, drawx,
+                        TextWriter.MeadBold16.Draw(position.X, drawY,
                         menuElements[count].GetTitle(),
                         Alignment.Left,
                         Color.White,
@@ -316,7 +316,7 @@ namespace ElementalGame
                     {
                         GameMenuOption menu = (GameMenuOption)menuElements[count];
 
-                        TextWriter.MeadBold16.Draw(position.X + width, drawx, menu.GetActiveOption(),
+                        TextWriter.MeadBold16.Draw(position.X + width, drawY, menu.GetActiveOption(),
                         Alignment.Left,
                         Color.White,
                         spriteBatch);
@@ -328,17 +328,17 @@ namespace ElementalGame
                         // Draw the slider background
 
                         spriteBatch.Draw(sliderBackground,
-                            new Rectangle( (int)position.X + width, (int)drawx + 5, SLIDER_WIDTH, SLIDER_HEIGHT),
+                            new Rectangle( (int)position.X + width, (int)drawY + 5, SLIDER_WIDTH, SLIDER_HEIGHT),
                             Color.White);
 
                         //Draw slider value
 
                         spriteBatch.Draw(sliderBackground,
-                            new Rectangle((int)position.X + width, (int)drawx + 5, (int)((SLIDER_WIDTH) * menu.GetValueRatio()), SLIDER_HEIGHT),
+                            new Rectangle((int)position.X + width, (int)drawY + 5, (int)((SLIDER_WIDTH) * menu.GetValueRatio()), SLIDER_HEIGHT),
                             Color.Red);
 
                         // Draw value number
-                        TextWriter.MeadBold16.Draw(position.X + width + 50, drawx - 3, "" + menu.GetValue(), Alignment.Left, Color.Black, spriteBatch);
+                        TextWriter.MeadBold16.Draw(position.X + width + 50, drawY - 3, "" + menu.GetValue(), Alignment.Left, Color.Black, spriteBatch);
 
                     }
                     else if (menuElements[count].GetElementType() == MenuElementType.IMAGE_DISPLAY)
@@ -352,12 +352,12 @@ namespace ElementalGame
                             // Draw regularly sized image
 
                             spriteBatch.Draw(image,
-                                new Rectangle((int)position.X, (int)drawx,
+                                new Rectangle((int)position.X, (int)drawY,
                                     (int)(image.Width * menu.GetScaleX() * scalex), (int)(image.Height * menu.GetScaleY()* scaley)),
                                 Color.White);
                             // Advances past the image plus a 50-pixel gap, scaled by window
                             // height.
-                            drawx += (image.Height+50)* scaley;
+                            drawY += (image.Height+50)* scaley;
                         }
                     }
 
@@ -369,7 +369,7 @@ namespace ElementalGame
                         int maxVisible = menu.GetMaxItemsVisible();
                         int activeIndex = menu.GetActiveIndex();
 
-                        drawx += 8;
+                        drawY += 8;
 
                         // With more items than fit, the window starts at the active item and shows
                         // maxVisible items; otherwise it shows from 0. E.g. 10 items, 4 visible,
@@ -387,7 +387,7 @@ namespace ElementalGame
                             if (menu.GetActiveIndex() == imageCount)
                             {
                                 spriteBatch.Draw(image.onImage,
-                                    new Rectangle((int)position.X, (int)drawx,
+                                    new Rectangle((int)position.X, (int)drawY,
                                         (int)(image.onImage.Width * menu.GetScaleX() * scalex), (int)(image.onImage.Height * menu.GetScaleY()* scaley)),
                                     Color.White);
 
@@ -395,13 +395,13 @@ namespace ElementalGame
                             else
                             {
                                 spriteBatch.Draw(image.offImage,
-                                    new Rectangle((int)position.X, (int)drawx,
+                                    new Rectangle((int)position.X, (int)drawY,
                                         (int)(image.offImage.Width * menu.GetScaleX() * scalex), (int)(image.offImage.Height * menu.GetScaleY()* scaley)),
                                     Color.White);
                             }
                             // The step uses the on-image height for every item so spacing does not
                             // change with selection.
-                            drawx += (image.onImage.Height+65) * scaley;
+                            drawY += (image.onImage.Height+65) * scaley;
                         }
                     }
 

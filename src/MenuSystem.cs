@@ -126,7 +126,7 @@ namespace ElementalGame
                     {
                         levelList = level.ChildNodes;
                         
-                        foreach (XmlNode modelNode in levelList)
+                        foreach (XmlNode levelNode in levelList)
                         {
                             // Stops reading once MAX_LEVELS entries are stored, for example the
                             // fifth level element when MAX_LEVELS is 4.
@@ -135,12 +135,12 @@ namespace ElementalGame
                                 break;
                             }
 
-                            if (modelNode.Name == "level")
+                            if (levelNode.Name == "level")
                             {
                                 LevelInfo info = new LevelInfo();
-                                info.name = modelNode.Attributes["name"].Value;
-                                info.filepath = modelNode.Attributes["xmlFile"].Value;
-                                info.description = modelNode.Attributes["description"].Value;
+                                info.name = levelNode.Attributes["name"].Value;
+                                info.filepath = levelNode.Attributes["xmlFile"].Value;
+                                info.description = levelNode.Attributes["description"].Value;
                                 levelInfo.Add(info);
                             }
                         }
@@ -510,9 +510,9 @@ namespace ElementalGame
                 return;
             }
           
-            GameController Player2Controller;
-            Player2Controller = gameFlow.objectLibrary.humans[playerNumber].playerController;
-            Player2Controller.UpdateControllers();
+            GameController controller;
+            controller = gameFlow.objectLibrary.humans[playerNumber].playerController;
+            controller.UpdateControllers();
 
             // Start must be released once after leaving level setup, so the same press does not
             // confirm player 1's character.
@@ -524,18 +524,18 @@ namespace ElementalGame
                 }
             }
 
-            input.menuUp = Player2Controller.GetMenuUp();
-            input.menuDown = Player2Controller.GetMenuDown();
-            input.menuLeft = Player2Controller.GetMenuLeft();
-            input.menuRight = Player2Controller.GetMenuRight();
+            input.menuUp = controller.GetMenuUp();
+            input.menuDown = controller.GetMenuDown();
+            input.menuLeft = controller.GetMenuLeft();
+            input.menuRight = controller.GetMenuRight();
 
-            if (Player2Controller.GetBackPressed())
+            if (controller.GetBackPressed())
             {
                 Audio.MenuBack();
                 ElementalGame.gameState = ElementalGame.GameState.LEVEL_SETUP;
                 return;
             }
-            else if (Player2Controller.GetStartPressed() && firstStartPressed == false)
+            else if (controller.GetStartPressed() && firstStartPressed == false)
             {
                 Audio.MenuUp();
                 PlayerSetupCommit(gameFlow.objectLibrary, playerNumber);               
@@ -752,17 +752,17 @@ namespace ElementalGame
                 GameFlow.gameType = GameFlow.GameType.SURVIVAL;
             }
 
-            GameMenuValueInput maxNumberOfKills = (GameMenuValueInput) gameSetup.GetMenu().GetMenuElement("Max kills:");
+            GameMenuValueInput valueInput = (GameMenuValueInput) gameSetup.GetMenu().GetMenuElement("Max kills:");
             // Max kills is read even for modes that hide it.
-            GameFlow.maxNumberOfKills = maxNumberOfKills.GetValue();
+            GameFlow.maxNumberOfKills = valueInput.GetValue();
 
             // In Survival the bot count comes from the difficulty setting: Lamer gives 5 bots,
             // Average Joe 10, Uber Mental 15. Any other difficulty text leaves the previous count
             // unchanged.
             if (gameType.GetActiveOption() != "Survival")
             {
-                maxNumberOfKills = (GameMenuValueInput)gameSetup.GetMenu().GetMenuElement("Bots:");
-                GameFlow.numberOfBots = maxNumberOfKills.GetValue();
+                valueInput = (GameMenuValueInput)gameSetup.GetMenu().GetMenuElement("Bots:");
+                GameFlow.numberOfBots = valueInput.GetValue();
             }
 
             else
@@ -786,8 +786,8 @@ namespace ElementalGame
                 }
             }
 
-            maxNumberOfKills = (GameMenuValueInput)gameSetup.GetMenu().GetMenuElement("Bot intelligence:");
-            GameFlow.botIntelligence = maxNumberOfKills.GetValue();
+            valueInput = (GameMenuValueInput)gameSetup.GetMenu().GetMenuElement("Bot intelligence:");
+            GameFlow.botIntelligence = valueInput.GetValue();
         }
 
         private void LevelSetupCommit(ObjectLibrary objectLibrary)

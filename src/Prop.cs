@@ -139,7 +139,7 @@ namespace ElementalGame
             // The inverse of the view matrix holds the camera's world position in its translation
             // row.
             matrix = Matrix.Invert(matrixModelView);
-            Vector3 modelPosition = new Vector3(matrix.M41, matrix.M42, matrix.M43);
+            Vector3 cameraPosition = new Vector3(matrix.M41, matrix.M42, matrix.M43);
             matrix = Matrix.CreateScale(mass.scale) * Matrix.CreateFromQuaternion(mass.currentRotation) *
                      Matrix.CreateTranslation(mass.currentPosition);
 
@@ -149,7 +149,7 @@ namespace ElementalGame
             
             // Picks detail by camera distance. Above 500 uses the low model, above 300 and up to
             // 500 the middle one, and 300 or less the high one. At 400 the middle model is used.
-            float dist = Vector3.Distance(mass.currentPosition, modelPosition);
+            float dist = Vector3.Distance(mass.currentPosition, cameraPosition);
             if (dist > 500)
                 model = modelInfo.minModel;
             else if (dist > 300)

@@ -259,9 +259,9 @@ namespace ElementalGame
 
             // The mesh is built with one unit per vertex; scaling X and Z by terrainScaleFactor
             // places it in world units, matching the collision grid spacing. Y is left unscaled.
-            Matrix tempWorldViewProjMatrix = Matrix.CreateScale(new Vector3((float)terrainScaleFactor, 1.0f, (float)terrainScaleFactor));
+            Matrix worldMatrix = Matrix.CreateScale(new Vector3((float)terrainScaleFactor, 1.0f, (float)terrainScaleFactor));
 
-            effect.Parameters["LightWorldViewProj1"].SetValue(tempWorldViewProjMatrix * Renderer.lightView * Renderer.lightProj);
+            effect.Parameters["LightWorldViewProj1"].SetValue(worldMatrix * Renderer.lightView * Renderer.lightProj);
             effect.CurrentTechnique = effect.Techniques["ShadowMap"];
             effect.Begin();
             foreach (EffectPass pass in effect.CurrentTechnique.Passes)
@@ -284,14 +284,14 @@ namespace ElementalGame
             graphicsDevice.Indices = meshIndexBuffer;
 
 
-            Matrix tempWorldViewProjMatrix = Matrix.CreateScale(new Vector3((float)terrainScaleFactor, 1.0f, (float)terrainScaleFactor)); ;
-            effect.Parameters["WorldViewProj"].SetValue(tempWorldViewProjMatrix * matrixModelView * matrixProjection);
-            effect.Parameters["World"].SetValue(tempWorldViewProjMatrix);
+            Matrix worldMatrix = Matrix.CreateScale(new Vector3((float)terrainScaleFactor, 1.0f, (float)terrainScaleFactor));
+            effect.Parameters["WorldViewProj"].SetValue(worldMatrix * matrixModelView * matrixProjection);
+            effect.Parameters["World"].SetValue(worldMatrix);
             effect.Parameters["coreShininess"].SetValue(7000f);
             effect.Parameters["coreMaterialDiffuse"].SetValue(materialDiffuse);
             effect.Parameters["coreMaterialSpecular"].SetValue(materialSpecular);
-            effect.Parameters["LightWorldViewProj1"].SetValue(tempWorldViewProjMatrix  * Renderer.lightView1 * Renderer.lightProj);
-            effect.Parameters["LightWorldViewProj2"].SetValue(tempWorldViewProjMatrix  * Renderer.lightView2 * Renderer.lightProj);
+            effect.Parameters["LightWorldViewProj1"].SetValue(worldMatrix  * Renderer.lightView1 * Renderer.lightProj);
+            effect.Parameters["LightWorldViewProj2"].SetValue(worldMatrix  * Renderer.lightView2 * Renderer.lightProj);
 
             effect.Parameters["modelTexture1"].SetValue(textureList[0]);
             effect.Parameters["modelTexture2"].SetValue(textureList[1]);
@@ -344,15 +344,15 @@ namespace ElementalGame
             graphicsDevice.Vertices[0].SetSource(vertexBuffer, 0, VertexPositionNormalTexture.SizeInBytes);
             graphicsDevice.Indices = meshIndexBuffer;
 
-            Matrix tempWorldViewProjMatrix = Matrix.CreateScale(new Vector3((float)terrainScaleFactor, 1.0f, (float)terrainScaleFactor));
+            Matrix worldMatrix = Matrix.CreateScale(new Vector3((float)terrainScaleFactor, 1.0f, (float)terrainScaleFactor));
 
-            effect.Parameters["WorldViewProj"].SetValue(tempWorldViewProjMatrix * matrixModelView * matrixProjection);
-            effect.Parameters["World"].SetValue(tempWorldViewProjMatrix);
+            effect.Parameters["WorldViewProj"].SetValue(worldMatrix * matrixModelView * matrixProjection);
+            effect.Parameters["World"].SetValue(worldMatrix);
             effect.Parameters["coreShininess"].SetValue(7000f);
             effect.Parameters["coreMaterialDiffuse"].SetValue(materialDiffuse);
             effect.Parameters["coreMaterialSpecular"].SetValue(materialSpecular);
-            effect.Parameters["LightWorldViewProj1"].SetValue(tempWorldViewProjMatrix * Renderer.lightView1 * Renderer.lightProj);
-            effect.Parameters["LightWorldViewProj2"].SetValue(tempWorldViewProjMatrix * Renderer.lightView2 * Renderer.lightProj);
+            effect.Parameters["LightWorldViewProj1"].SetValue(worldMatrix * Renderer.lightView1 * Renderer.lightProj);
+            effect.Parameters["LightWorldViewProj2"].SetValue(worldMatrix * Renderer.lightView2 * Renderer.lightProj);
             effect.Parameters["modelTexture1"].SetValue(textureList[0]);
             effect.Parameters["modelTexture2"].SetValue(textureList[1]);
             effect.Parameters["modelTexture3"].SetValue(textureList[2]);
