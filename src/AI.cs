@@ -264,7 +264,7 @@ namespace ElementalGame
             int ChanceToDoGoodMove = rand.Next(1000);
             // With rand.Next(1000) giving 0 to 999, intelligence 8 yields true for values below
             // 795, about 79.6%. Intelligence 10 or more always yields true.
-            if (ChanceToDoGoodMove < this.intelligence * ATTACK_RADIUS - 5.0f)
+            if (ChanceToDoGoodMove < this.intelligence * 100 - 5.0f)
                 return true;
             return false;
         }
@@ -275,7 +275,7 @@ namespace ElementalGame
             int ChanceToDoGoodMove = rand.Next(1000);
             // True only for values above 805, about 19.4% at intelligence 8. The two tests are
             // drawn separately, so both or neither can be true in one frame.
-            if (ChanceToDoGoodMove > this.intelligence * ATTACK_RADIUS + 5.0f)
+            if (ChanceToDoGoodMove > this.intelligence * 100 + 5.0f)
                 return true;
             return false;
         }

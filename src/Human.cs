@@ -330,7 +330,7 @@ namespace ElementalGame
                 {
                     if (controllerInput.defendAmount > 0)
                     {
-                        left = SHIELD_MANNA_COST;
+                        left = 0.1f;
                     }
                     if (controllerInput.attackAmount > 0)
                     {

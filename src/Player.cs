@@ -318,15 +318,14 @@ namespace ElementalGame
             lookAtPoint = new Vector3(0, 0, 0);
 
             // Regeneration is tied to the stopwatch, not to dt. About once per second (1000 ms)
-            // mana rises by JUMP_MANNA_COST, which is 2 units, and is capped at 100 by
-            // ChangeManna.
+            // mana rises by 2 units, and is capped at 100 by ChangeManna.
             if (mannaIncrement.ElapsedMilliseconds >= MANNA_INCREMENT_RATE)
             {
                 mannaIncrement.Reset();
                 mannaIncrement.Start();
 
 
-                ChangeManna(JUMP_MANNA_COST);
+                ChangeManna(2.0f);
             }
 
             // Update Fall Damage
@@ -491,10 +490,8 @@ namespace ElementalGame
             // JUMP
             if (controllerInput.jump == true)
             {
-                // Jump force is scaled by terrainModRange, so changing that constant also changes
-                // jump height. The force is applied even in midair, and a jump off the ground is
-                // charged mana.
-                mass.AddForce(new Vector3(0, JUMP_CONSTANT * terrainModRange, 0));
+                // The force is applied even in midair, and a jump off the ground is charged mana.
+                mass.AddForce(new Vector3(0, JUMP_CONSTANT * 200, 0));
                 if (CheckPlayerOnTerrain(objectLibrary) == false)
                 {
                     ChangeManna(-JUMP_MANNA_COST);
