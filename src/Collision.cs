@@ -33,8 +33,8 @@ namespace ElementalGame
             // killedBy equal to the victim's own index is a self-kill and costs one kill.
             if (killedPlayer.killedBy != killedPlayer.playerIndex)
             {
-                // Indices below 4 belong to humans; any other index is looked up among the bots.
-                if (killedPlayer.killedBy < 4)
+                // Indices below MAX_HUMANS belong to humans; any other index is looked up among the bots.
+                if (killedPlayer.killedBy < ElementalGame.MAX_HUMANS)
                 {
                     for (int i = 0; i < objectLibrary.humans.Count; i++)
                         if (killedPlayer.killedBy == objectLibrary.humans[i].playerIndex)
@@ -411,7 +411,7 @@ namespace ElementalGame
                 //If the item hasn't already been marked as not moving...
                 if ((humans[i].IsAlive()) && (humans[i].mass.isMoving == true))
                 {
-                    ObjectTerrainCollision(humans[i].mass, 40, terrain);
+                    ObjectTerrainCollision(humans[i].mass, Player.DEFAULT_PLAYER_HEIGHT, terrain);
                 }
             }
 
@@ -419,7 +419,7 @@ namespace ElementalGame
             {
                 if ((bots[i].IsAlive()))
                 {
-                    ObjectTerrainCollision(bots[i].mass, 40, terrain);
+                    ObjectTerrainCollision(bots[i].mass, Player.DEFAULT_PLAYER_HEIGHT, terrain);
                 }
             }
         }

@@ -327,7 +327,7 @@ namespace ElementalGame
                             // Menu elements 2 to 5 hold the kill line for each of up to four
                             // players. Element 0 is the title. Rows for seats without a player are
                             // hidden.
-                            for (int i = 0; i < 4; i++)
+                            for (int i = 0; i < ElementalGame.MAX_HUMANS; i++)
                             {
                                 if (i < ElementalGame.TOTAL_PLAYERS)
                                 {
@@ -383,7 +383,7 @@ namespace ElementalGame
                     if(keepTrackOfLivingHuman > 0)
                     {
                         ElementalGame.menuSystem.gameOverScreen.GetMenu().GetMenuElement(0).SetTitle("Player " + keepTrackOfLivingHuman + " Wins!");
-                        for (int i = 0; i < 4; i++)
+                        for (int i = 0; i < ElementalGame.MAX_HUMANS; i++)
                         {
                             if (i < ElementalGame.TOTAL_PLAYERS)
                             {
@@ -400,7 +400,7 @@ namespace ElementalGame
                     else if(keepTrackOfLivingBot > 0)
                     {
                     	ElementalGame.menuSystem.gameOverScreen.GetMenu().GetMenuElement(0).SetTitle("Bot " + keepTrackOfLivingBot + " Wins!");
-                        for (int i = 0; i < 4; i++)
+                        for (int i = 0; i < ElementalGame.MAX_HUMANS; i++)
                         {
                             if (i < ElementalGame.TOTAL_PLAYERS)
                             {
@@ -460,7 +460,7 @@ namespace ElementalGame
                     if (counter == 0)
                     {
                         ElementalGame.menuSystem.gameOverScreen.GetMenu().GetMenuElement(0).SetTitle("Zero kills? Are you kidding me?!");
-                        for (int i = 0; i < 4; i++)
+                        for (int i = 0; i < ElementalGame.MAX_HUMANS; i++)
                         {
                             ElementalGame.menuSystem.gameOverScreen.GetMenu().GetMenuElement(i + 2).Hide();
 
@@ -469,7 +469,7 @@ namespace ElementalGame
                     else
                     {
                         ElementalGame.menuSystem.gameOverScreen.GetMenu().GetMenuElement(0).SetTitle("Player " + keepTrackOfLivingHuman + " Wins!");
-                        for (int i = 0; i < 4; i++)
+                        for (int i = 0; i < ElementalGame.MAX_HUMANS; i++)
                         {
                             if (i < ElementalGame.TOTAL_PLAYERS)
                             {

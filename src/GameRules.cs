@@ -124,7 +124,7 @@ namespace ElementalGame
                                 else if (botsAlive > 1)
                                     ElementalGame.menuSystem.gameOverScreen.GetMenu().GetMenuElement(0).SetTitle("Bots Win!");
 
-                                for (int i = 0; i < 4; i++)
+                                for (int i = 0; i < XML.SystemSettings.MAX_HUMANS; i++)
                                 {
                                     if (i < XML.SystemSettings.TOTAL_PLAYERS)
                                     {
@@ -164,7 +164,7 @@ namespace ElementalGame
                         if (playerWon > 0)
                         {
                             ElementalGame.menuSystem.gameOverScreen.GetMenu().GetMenuElement(0).SetTitle("Player " + playerWon + " Wins!");
-                            for (int i = 0; i < 4; i++)
+                            for (int i = 0; i < XML.SystemSettings.MAX_HUMANS; i++)
                             {
                                 if (i < XML.SystemSettings.TOTAL_PLAYERS)
                                 {
@@ -180,7 +180,7 @@ namespace ElementalGame
                         else if (botWon > 0)
                         {
                             ElementalGame.menuSystem.gameOverScreen.GetMenu().GetMenuElement(0).SetTitle("Bot " + botWon + " Wins!");
-                            for (int i = 0; i < 4; i++)
+                            for (int i = 0; i < XML.SystemSettings.MAX_HUMANS; i++)
                             {
                                 if (i < XML.SystemSettings.TOTAL_PLAYERS)
                                 {
@@ -215,13 +215,13 @@ namespace ElementalGame
                         if (survivalKills == 0)
                         {
                             ElementalGame.menuSystem.gameOverScreen.GetMenu().GetMenuElement(0).SetTitle("Zero kills? Are you kidding me?!");
-                            for (int i = 0; i < 4; i++)
+                            for (int i = 0; i < XML.SystemSettings.MAX_HUMANS; i++)
                                 ElementalGame.menuSystem.gameOverScreen.GetMenu().GetMenuElement(i + 2).Hide();
                         }
                         else
                         {
                             ElementalGame.menuSystem.gameOverScreen.GetMenu().GetMenuElement(0).SetTitle("Player " + playerWon + " Wins!");
-                            for (int i = 0; i < 4; i++)
+                            for (int i = 0; i < XML.SystemSettings.MAX_HUMANS; i++)
                             {
                                 if (i < XML.SystemSettings.TOTAL_PLAYERS)
                                 {

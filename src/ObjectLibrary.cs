@@ -272,7 +272,7 @@ namespace ElementalGame
             XmlNode propsNode = null;
             // Human ids 0-3 index this array directly; any other id or bad attribute fails the
             // whole load.
-            XmlNode[] humanNodeList = new XmlNode[4];
+            XmlNode[] humanNodeList = new XmlNode[ElementalGame.MAX_HUMANS];
             XmlNode[] botNodeList = new XmlNode[ObjectLibrary.MAX_NUMBER_OF_BOTS];
 
             try
@@ -411,22 +411,22 @@ namespace ElementalGame
                 this.bots[i].spawnTerrainHeight = this.terrain.collisionHeightData[Math.Min(botX, Terrain.collisionMapSize - 1), Math.Min(botZ, Terrain.collisionMapSize - 1)];
                 this.bots[i].LoadLevel(graphics, content, botNodeList[i]);
                 this.bots[i].intelligence = GameFlow.botIntelligence;
-                // Bots spawn 500 units above the terrain height and fall to the ground.
-                this.bots[i].SetSpawnPoint(new Vector3(botX, this.bots[i].spawnTerrainHeight + 500, botZ));
+                // Bots spawn BOT_SPAWN_HEIGHT units above the terrain height and fall to the ground.
+                this.bots[i].SetSpawnPoint(new Vector3(botX, this.bots[i].spawnTerrainHeight + AI.BOT_SPAWN_HEIGHT, botZ));
                 lookupMap.AddDynamic(this.bots[i].mass);
             }
 
             this.particleManager = new ParticleManager(content);
 
             // There are four draw lists, one per split-screen player, indexed by human index.
-            this.drawList = new List<LinkedList<Mass>>(4);
+            this.drawList = new List<LinkedList<Mass>>(ElementalGame.MAX_HUMANS);
 
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < ElementalGame.MAX_HUMANS; i++)
             {
                 this.drawList.Add(new LinkedList<Mass>());
             }
 
-            this.lastGetDrawList = new List<Vector3>(4);
+            this.lastGetDrawList = new List<Vector3>(ElementalGame.MAX_HUMANS);
 
             for (int i = 0; i < humans.Count; i++)
             {

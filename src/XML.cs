@@ -273,14 +273,14 @@ namespace ElementalGame
         static public XmlNode particlesNode = null;
         static public XmlNode gpuObjectNode = null;
 
-        static public XmlNode[] humanNodes = new XmlNode[4];
+        static public XmlNode[] humanNodes = new XmlNode[SystemSettings.MAX_HUMANS];
 
 
         static public void LoadLevel(string xmlFileName, ObjectLibrary objectLibrary)
         {
             // Nothing is kept from the level loaded before.
             terrainNode = physicsNode = skyNode = fogNode = portalNode = musicNode = propsNode = particlesNode = gpuObjectNode = null;
-            humanNodes = new XmlNode[4];
+            humanNodes = new XmlNode[SystemSettings.MAX_HUMANS];
             botNodes = null;
 
             //load in the xml level
