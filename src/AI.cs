@@ -214,7 +214,7 @@ namespace ElementalGame
                     // counts as seen.
                     if (frustum.Contains(objectLibrary.humans[i].boundingSphere) == ContainmentType.Contains ||
                         frustum.Contains(objectLibrary.humans[i].boundingSphere) == ContainmentType.Intersects)
-                        playersInView.Add((Player)objectLibrary.humans[i]);
+                        playersInView.Add(objectLibrary.humans[i]);
                 }
             }
 
@@ -227,7 +227,7 @@ namespace ElementalGame
                     {
                         if (frustum.Contains(objectLibrary.bots[i].boundingSphere) == ContainmentType.Contains ||
                             frustum.Contains(objectLibrary.bots[i].boundingSphere) == ContainmentType.Intersects)
-                            playersInView.Add((Player)objectLibrary.bots[i]);
+                            playersInView.Add(objectLibrary.bots[i]);
                     }
                 }
             }

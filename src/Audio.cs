@@ -117,8 +117,7 @@ namespace ElementalGame
 
         public static Cue GetCue(string levelMusic)
         {
-            Cue musicCue = soundBank.GetCue(levelMusic);
-            return musicCue;
+            return soundBank.GetCue(levelMusic);
         }
 
         /// <summary>

@@ -346,9 +346,7 @@ namespace ElementalGame
                 // tells which side the particle came from.
                 Vector3 normalVector = new Vector3(player.mass.normalVector.X, 0, player.mass.normalVector.Z);
                 normalVector.Normalize();
-                Vector3 cross = new Vector3();
-
-                cross = Vector3.Cross(hitVector, normalVector);
+                Vector3 cross = Vector3.Cross(hitVector, normalVector);
 
                 if (cross.Y < 0)
                     player.hitWhere.Add(Player.HitWhere.LEFT);

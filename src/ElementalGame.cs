@@ -493,7 +493,7 @@ namespace ElementalGame {
                     // Each newly joined pad adds a player and rebuilds every split screen viewport
                     // for the new count.
                     TOTAL_PLAYERS++;
-                    ResetViewports((TOTAL_PLAYERS));
+                    ResetViewports(TOTAL_PLAYERS);
                     gameFlow.objectLibrary.humans[i].playerController = new GameController(
                         GameController.ControllerType.XBOX_ONLY, playerIndex, clientHeight, clientWidth);
                     gameFlow.objectLibrary.humans[i].health = 100;
@@ -508,7 +508,7 @@ namespace ElementalGame {
             // With no pad joined, player one still plays from the keyboard.
             if (TOTAL_PLAYERS == 0) {
                 TOTAL_PLAYERS++;
-                ResetViewports((TOTAL_PLAYERS));
+                ResetViewports(TOTAL_PLAYERS);
                 gameFlow.objectLibrary.humans[0].playerController = new GameController(
                         GameController.ControllerType.PC_ONLY, PlayerIndex.One, clientHeight, clientWidth);
                 gameFlow.objectLibrary.humans[0].health = 100;
@@ -522,7 +522,7 @@ namespace ElementalGame {
                 }
                 else if (gameFlow.objectLibrary.humans[0].playerController.playerControllerType == GameController.ControllerType.NONE) {
                     TOTAL_PLAYERS++;
-                    ResetViewports((TOTAL_PLAYERS));
+                    ResetViewports(TOTAL_PLAYERS);
                     gameFlow.objectLibrary.humans[0].playerController = new GameController(
                         GameController.ControllerType.PC_ONLY, PlayerIndex.One, clientHeight, clientWidth);
                     gameFlow.objectLibrary.humans[0].health = 100;

@@ -55,9 +55,9 @@ namespace ElementalGame
             {
                 RemoveLast(mass);
 
-                switch ((int)mass.objectType)
+                switch (mass.objectType)
                 {
-                    case ((int)Mass.ObjectType.PLAYER):
+                    case Mass.ObjectType.PLAYER:
                         // The return value is not used, so this call only costs a full scan of the
                         // player grid.
                         Count();
@@ -103,7 +103,7 @@ namespace ElementalGame
                 {
                     if (lookupMap[x, z].Count > 0)
                     {
-                        foreach (Mass mass2 in (LinkedList<Mass>) lookupMap[x, z])
+                        foreach (Mass mass2 in lookupMap[x, z])
                         {
                                 if (mass2 != null && mass2.gameObjectPointer != null)
                                 {
@@ -114,7 +114,7 @@ namespace ElementalGame
 
                     if (playerMap[x, z].Count > 0)
                     {
-                        foreach (Mass player in (LinkedList<Mass>)playerMap[x, z])
+                        foreach (Mass player in playerMap[x, z])
                         {
                             if (player != null && player.gameObjectPointer != null)
                             {
@@ -163,7 +163,7 @@ namespace ElementalGame
                 {
                     if (lookupMap[x, z].Count > 0)
                     {
-                        foreach (Mass mass2 in (LinkedList<Mass>)lookupMap[x, z])
+                        foreach (Mass mass2 in lookupMap[x, z])
                         {
                             if (mass2 != null && mass2.gameObjectPointer != null)
                             {
@@ -183,7 +183,7 @@ namespace ElementalGame
 
                     if (playerMap[x, z].Count > 0)
                     {
-                        foreach (Mass player in (LinkedList<Mass>)playerMap[x, z])
+                        foreach (Mass player in playerMap[x, z])
                         {
                             if (player != null && player.gameObjectPointer != null)
                             {
@@ -219,9 +219,9 @@ namespace ElementalGame
 
         public void RemoveCurrent(Mass mass)
         {
-            switch ((int)mass.objectType)
+            switch (mass.objectType)
             {
-                case ((int)Mass.ObjectType.PLAYER):
+                case Mass.ObjectType.PLAYER:
                     // Removes every copy in case the mass was added to the same cell twice.
                     while (playerMap[(int)mass.currentPosition.X / Terrain.terrainScaleFactor, (int)mass.currentPosition.Z / Terrain.terrainScaleFactor].Contains(mass))
                         playerMap[(int)mass.currentPosition.X / Terrain.terrainScaleFactor, (int)mass.currentPosition.Z / Terrain.terrainScaleFactor].Remove(mass);
@@ -235,9 +235,9 @@ namespace ElementalGame
 
         public void RemoveLast(Mass mass)
         {
-            switch ((int)mass.objectType)
+            switch (mass.objectType)
             {
-                case ((int)Mass.ObjectType.PLAYER):
+                case Mass.ObjectType.PLAYER:
                     // Clears the cell given by lastPosition, which UpdatePosition treats as the
                     // cell the mass is currently stored in.
                     while (playerMap[(int)mass.lastPosition.X / Terrain.terrainScaleFactor, (int)mass.lastPosition.Z / Terrain.terrainScaleFactor].Contains(mass))
@@ -256,9 +256,9 @@ namespace ElementalGame
         /// </summary>
         public void SetPosition(Mass mass)
         {
-            switch ((int)mass.objectType)
+            switch (mass.objectType)
             {
-                case ((int)Mass.ObjectType.PLAYER):
+                case Mass.ObjectType.PLAYER:
                     playerMap[(int)mass.lastPosition.X / Terrain.terrainScaleFactor, (int)mass.lastPosition.Z / Terrain.terrainScaleFactor].AddLast(mass);
                     break;
                 default:

@@ -66,7 +66,7 @@ namespace ElementalGame
             // the same world matrix, textures and a shininess of 7000.
             ShaderParameters.coreShininess.SetValue(7000.0f);
             ShaderParameters.coreMaterialDiffuse.SetValue(materialDiffuse);
-            ShaderParameters.coreMaterialSpecular.SetValue(materialSpecular); ;
+            ShaderParameters.coreMaterialSpecular.SetValue(materialSpecular);
             ShaderParameters.modelTexture1.SetValue(modelInfo.currentTexture);
             ShaderParameters.bumpTexture1.SetValue(modelInfo.bumpTexture);
             int passes;

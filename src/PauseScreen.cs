@@ -49,40 +49,40 @@ namespace ElementalGame
         public void SetDefaults()
         {
             if (ElementalGame.enableShadowMap1)
-                (((GameMenuOption)playerPauseMenu.GetMenuElement(2))).SetCurrentIndex(0);
+                ((GameMenuOption)playerPauseMenu.GetMenuElement(2)).SetCurrentIndex(0);
             else
-                (((GameMenuOption)playerPauseMenu.GetMenuElement(2))).SetCurrentIndex(1);
+                ((GameMenuOption)playerPauseMenu.GetMenuElement(2)).SetCurrentIndex(1);
 
             if (ElementalGame.enableShadowMap2)
-                (((GameMenuOption)playerPauseMenu.GetMenuElement(3))).SetCurrentIndex(0);
+                ((GameMenuOption)playerPauseMenu.GetMenuElement(3)).SetCurrentIndex(0);
             else
-                (((GameMenuOption)playerPauseMenu.GetMenuElement(3))).SetCurrentIndex(1);
+                ((GameMenuOption)playerPauseMenu.GetMenuElement(3)).SetCurrentIndex(1);
 
             if (ElementalGame.enableTerrainBumpMapping)
-                (((GameMenuOption)playerPauseMenu.GetMenuElement(4))).SetCurrentIndex(0);
+                ((GameMenuOption)playerPauseMenu.GetMenuElement(4)).SetCurrentIndex(0);
             else
-                (((GameMenuOption)playerPauseMenu.GetMenuElement(4))).SetCurrentIndex(1);
+                ((GameMenuOption)playerPauseMenu.GetMenuElement(4)).SetCurrentIndex(1);
 
             if (ElementalGame.enableTerrainMultiTexturing)
-                (((GameMenuOption)playerPauseMenu.GetMenuElement(5))).SetCurrentIndex(0);
+                ((GameMenuOption)playerPauseMenu.GetMenuElement(5)).SetCurrentIndex(0);
             else
-                (((GameMenuOption)playerPauseMenu.GetMenuElement(5))).SetCurrentIndex(1);
+                ((GameMenuOption)playerPauseMenu.GetMenuElement(5)).SetCurrentIndex(1);
 
             // singleLightSource true selects index 1, which is labelled "1".
             if (ElementalGame.singleLightSource)
-                (((GameMenuOption)playerPauseMenu.GetMenuElement(6))).SetCurrentIndex(1);
+                ((GameMenuOption)playerPauseMenu.GetMenuElement(6)).SetCurrentIndex(1);
             else
-                (((GameMenuOption)playerPauseMenu.GetMenuElement(6))).SetCurrentIndex(0);
+                ((GameMenuOption)playerPauseMenu.GetMenuElement(6)).SetCurrentIndex(0);
 
             if (ElementalGame.music)
-                (((GameMenuOption)playerPauseMenu.GetMenuElement(7))).SetCurrentIndex(0);
+                ((GameMenuOption)playerPauseMenu.GetMenuElement(7)).SetCurrentIndex(0);
             else
-                (((GameMenuOption)playerPauseMenu.GetMenuElement(7))).SetCurrentIndex(1);
+                ((GameMenuOption)playerPauseMenu.GetMenuElement(7)).SetCurrentIndex(1);
 
             if (ElementalGame.soundFX)
-                (((GameMenuOption)playerPauseMenu.GetMenuElement(8))).SetCurrentIndex(0);
+                ((GameMenuOption)playerPauseMenu.GetMenuElement(8)).SetCurrentIndex(0);
             else
-                (((GameMenuOption)playerPauseMenu.GetMenuElement(8))).SetCurrentIndex(1);
+                ((GameMenuOption)playerPauseMenu.GetMenuElement(8)).SetCurrentIndex(1);
         }
 
         /// <summary>

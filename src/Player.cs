@@ -699,7 +699,7 @@ namespace ElementalGame
             {
                 // The shield mesh is scaled to the sphere diameter, 20 units at the spawn radius
                 // of 10.
-                matrix = Matrix.CreateScale((boundingSphere.Radius * 2f)) *
+                matrix = Matrix.CreateScale(boundingSphere.Radius * 2f) *
                                Matrix.CreateFromQuaternion(mass.currentRotation) *
                                Matrix.CreateTranslation(mass.currentPosition);
 
@@ -777,22 +777,22 @@ namespace ElementalGame
         public void SetDiffuseRed(int red)
         {
             // Colour channels are given as 0..255 and stored as 0..1 for the shader.
-            materialDiffuse[0] = ((float)(red * 1.0f) / 255.0f);
+            materialDiffuse[0] = red / 255.0f;
         }
 
         public void SetDiffuseGreen(int green)
         {
-            materialDiffuse[1] = ((float)(green * 1.0f) / 255.0f);
+            materialDiffuse[1] = green / 255.0f;
         }
 
         public void SetDiffuseBlue(int blue)
         {
-            materialDiffuse[2] = ((float)(blue * 1.0f) / 255.0f);
+            materialDiffuse[2] = blue / 255.0f;
         }
 
         public void SetDiffuseAlpha(int alpha)
         {
-            materialDiffuse[3] = ((float)(alpha * 1.0f) / 255.0f);
+            materialDiffuse[3] = alpha / 255.0f;
         }
 
         public float[] GetDiffuseColor()
@@ -964,9 +964,7 @@ namespace ElementalGame
 
         public void StateChange(ObjectLibrary objectLibrary, float elementUse)
         {
-            Vector3 vec2 = new Vector3(-1);
-
-            vec2 = LookAtObject(objectLibrary, mass, true);
+            Vector3 vec2 = LookAtObject(objectLibrary, mass, true);
 
             if (targetObject == Mass.ObjectType.PARTICLE)
             {
@@ -988,11 +986,10 @@ namespace ElementalGame
 
                 // Costs half the trigger amount. A negative trigger value would raise manna here.
                 ChangeManna(-elementUse / 2);
-                Particle particle = ((Particle)gameObject);
 
                 // The thermal slider is centred on 37. For example a value of 100 adds (100 - 37)
                 // / 3 = 21 energy, and a value of 0 removes about 12.3.
-                gameObject.mass.ChangeEnergy((float)((particleThermalValue - 37) / 3.0f));
+                gameObject.mass.ChangeEnergy((particleThermalValue - 37) / 3.0f);
 
                 gameObject.mass.isChanging = true;
             }

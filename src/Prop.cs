@@ -117,11 +117,8 @@ namespace ElementalGame
             // Transforms the model into the light's clip space for the shadow map.
             effect.Parameters["LightWorldViewProj1"].SetValue(matrix * Renderer.lightView * Renderer.lightProj);
 
-            ModelMesh mesh;
-
-            foreach (ModelMesh m in modelInfo.minModel.Meshes)
+            foreach (ModelMesh mesh in modelInfo.minModel.Meshes)
             {
-                mesh = m;
                 foreach (Effect e in mesh.Effects)
                 {
                     // Switches each mesh effect to the ShadowMap technique of the prop's effect
@@ -174,11 +171,8 @@ namespace ElementalGame
             effect.Parameters["bumpTexture1"].SetValue(modelInfo.bumpTexture);
             
 
-            ModelMesh mesh;
-
-            foreach (ModelMesh m in model.Meshes)
+            foreach (ModelMesh mesh in model.Meshes)
             {
-                mesh = m;
                 foreach (Effect e in mesh.Effects)
                 {
                     // Switches each mesh effect to the lit technique before drawing.

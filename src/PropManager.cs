@@ -115,7 +115,7 @@ namespace ElementalGame
                                     // initial facing direction.
                                     prop.mass.SetPosition(new Vector3(indexX*Terrain.terrainScaleFactor, 300, indexZ*Terrain.terrainScaleFactor), new Vector3(indexX * Terrain.terrainScaleFactor, 300, (indexZ * Terrain.terrainScaleFactor) - 1));
                                         // Random yaw anywhere in a full turn, 0 to 2π.
-                                        prop.mass.Rotate(0, (float)((double)Math.PI * 2 * rand.NextDouble()));
+                                        prop.mass.Rotate(0, (float)(Math.PI * 2 * rand.NextDouble()));
                                     // Scale is drawn from 0 up to maxScale.
                                     prop.mass.scale = (float)(float.Parse(mapNode.Attributes["maxScale"].Value, CultureInfo.InvariantCulture) * rand.NextDouble());
                                     prop.mass.mass = float.Parse(mapNode.Attributes["mass"].Value, CultureInfo.InvariantCulture);

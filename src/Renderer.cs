@@ -50,11 +50,11 @@ namespace ElementalGame
             objectLibrary.GetDrawObjects();
             // The light's eye position is read from the first row of the light info matrix
             // (M11..M13).
-            Vector3 cameraPosition1 = new Vector3((float)ObjectLibrary.lightInfo1.M11, (float)ObjectLibrary.lightInfo1.M12, (float)ObjectLibrary.lightInfo1.M13);
+            Vector3 cameraPosition1 = new Vector3(ObjectLibrary.lightInfo1.M11, ObjectLibrary.lightInfo1.M12, ObjectLibrary.lightInfo1.M13);
             // The light aims at a quarter of the terrain extent on X and Z. With a 256-vertex
             // map at scale 4 (extent 1024), that is (256, 0, 256).
             Vector3 lightTarget1 = new Vector3(Terrain.vertexMapSize * Terrain.terrainScaleFactor / 4.0f, 0, Terrain.vertexMapSize * Terrain.terrainScaleFactor / 4.0f);
-            Vector3 cameraPosition2 = new Vector3((float)ObjectLibrary.lightInfo2.M11, (float)ObjectLibrary.lightInfo2.M12, (float)ObjectLibrary.lightInfo2.M13);
+            Vector3 cameraPosition2 = new Vector3(ObjectLibrary.lightInfo2.M11, ObjectLibrary.lightInfo2.M12, ObjectLibrary.lightInfo2.M13);
             // The second light aims at three quarters along X and a quarter along Z of the
             // same extent, for example (768, 0, 256).
             Vector3 lightTarget2 = new Vector3(Terrain.vertexMapSize * Terrain.terrainScaleFactor * 3.0f / 4.0f, 0, Terrain.vertexMapSize * Terrain.terrainScaleFactor / 4.0f);

@@ -226,8 +226,8 @@ namespace ElementalGame
 							// by and bx run from 0 to terrainScaleFactor-1, so the fraction stays
 							// below 1 and a cell never reaches its neighbor's height. With scale
 							// 8, by=4 gives 0.5.
-							float TempPercentHeightChange = (float)(1.0f * by / (float)(terrainScaleFactor));
-							float TempPercentWidthChange = (float)(1.0f * bx / (float)(terrainScaleFactor));
+							float TempPercentHeightChange = 1.0f * by / terrainScaleFactor;
+							float TempPercentWidthChange = 1.0f * bx / terrainScaleFactor;
 							float TempXHeight = vertexHeightData[x, z] + (TempPercentHeightChange * XChange);
 							float TempZHeight = vertexHeightData[x, z] + (TempPercentWidthChange * ZChange);
 							// The two one-axis ramps are averaged. With height 10, XChange 8,
@@ -301,7 +301,7 @@ namespace ElementalGame
             effect.Parameters["PlaneRayIntersectionPoint"].SetValue(PlaneRayIntersectionPoint);
             // The range is given in vertex cells and converted to world units to match the scaled
             // world matrix.
-            effect.Parameters["TerrainModRange"].SetValue((float)((TerrainModRange + 1) * terrainScaleFactor));
+            effect.Parameters["TerrainModRange"].SetValue((TerrainModRange + 1) * terrainScaleFactor);
 
             if (ElementalGame.enableTerrainMultiTexturing)
             {
@@ -546,7 +546,7 @@ namespace ElementalGame
             collisionHeightData = new float[collisionMapSize, collisionMapSize];
 
             int i = 0;
-            float scale = (float)(1.0f / (float)vertexMapSize);
+            float scale = 1.0f / vertexMapSize;
 
             Color[] texturePixelData = new Color[vertexMapSize * vertexMapSize];
             heightMapTexture.GetData<Color>(texturePixelData);
@@ -697,8 +697,8 @@ namespace ElementalGame
                     for (int by = 0; by < terrainScaleFactor; by++)
                         for (int bx = 0; bx < terrainScaleFactor; bx++)
                         {
-                            float TempPercentHeightChange = (float)(1.0f * by / (float)(terrainScaleFactor));
-                            float TempPercentWidthChange = (float)(1.0f * bx / (float)(terrainScaleFactor));
+                            float TempPercentHeightChange = 1.0f * by / terrainScaleFactor;
+                            float TempPercentWidthChange = 1.0f * bx / terrainScaleFactor;
                             float TempXHeight = vertices[z + (x * vertexMapSize)].Position.Y + (TempPercentHeightChange * XChange);
                             float TempZHeight = vertices[z + (x * vertexMapSize)].Position.Y + (TempPercentWidthChange * ZChange);
                             collisionHeightData[x * terrainScaleFactor + by, z * terrainScaleFactor + bx] = (TempXHeight + TempZHeight) / 2.0f;

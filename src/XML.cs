@@ -398,7 +398,7 @@ namespace ElementalGame
                 Mass.gravityForce = float.Parse(physicsNode.Attributes["gravity"].Value, CultureInfo.InvariantCulture);
                 Mass.accelDueToGravity = new Vector3(0f, Mass.gravityForce, 0f);
                 PlayerSettings.JUMP_CONSTANT = Mass.gravityForce;   //only give enough force to jump up with gravity in tact
-                PlayerSettings.IN_AIR_JUMP_CONSTANT = PlayerSettings.JUMP_CONSTANT * 1.5f; ;
+                PlayerSettings.IN_AIR_JUMP_CONSTANT = PlayerSettings.JUMP_CONSTANT * 1.5f;
                 LevelSettings.TERRAIN_FRICTION   = float.Parse(physicsNode.Attributes["friction"].Value, CultureInfo.InvariantCulture);
             }
 
