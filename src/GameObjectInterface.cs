@@ -7,8 +7,6 @@ namespace ElementalGame
 {
     public interface GameObjectInterface
     {
-        // Fields (mass, model, matrix)
-
         Mass mass { get; set; }
 
         Model model { get; set; }
@@ -27,8 +25,6 @@ namespace ElementalGame
 
         bool isKey { get; set; }
 
-
-        // Methods (Load, Update, Draw)
 
         /// <summary>
         /// Load function parses XmlNode and sets object data.

@@ -26,8 +26,6 @@ namespace ElementalGame
         RenderTarget2D _writeRenderTarget { get; set; }
         RenderTarget2D _readRenderTarget { get; set; }
 
-        // Methods (AddProperty, SetTexData, SwapBuffers)
-
         /// <summary>
         /// Used to set the new property.
         /// </summary>
