@@ -145,10 +145,10 @@ namespace ElementalGame
 			
 			// The camera circles the map centre at half the map size. For a size of 256 it moves
 			// on a radius-128 circle around (128, 128), 1000 units up.
-			float xEx = (float)(Terrain.collisionMapSize/2f * Math.Sin(gameScreenRotation)) + Terrain.collisionMapSize/2f;
-			float yEx = (float)(Terrain.collisionMapSize/2f * Math.Cos(gameScreenRotation)) + Terrain.collisionMapSize/2f;
+			float eyeX = (float)(Terrain.collisionMapSize/2f * Math.Sin(gameScreenRotation)) + Terrain.collisionMapSize/2f;
+			float eyeZ = (float)(Terrain.collisionMapSize/2f * Math.Cos(gameScreenRotation)) + Terrain.collisionMapSize/2f;
 			
-			Matrix view = Matrix.CreateLookAt(new Vector3(xEx,1000,yEx), new Vector3(Terrain.collisionMapSize/2,0,Terrain.collisionMapSize/2), Vector3.Up   );
+			Matrix view = Matrix.CreateLookAt(new Vector3(eyeX,1000,eyeZ), new Vector3(Terrain.collisionMapSize/2,0,Terrain.collisionMapSize/2), Vector3.Up   );
 			// Near plane is 0.3 and far plane is 100000, so the whole level fits in view from this
 			// height.
 			Matrix projection = Matrix.CreatePerspectiveFieldOfView(MathHelper.Pi / 3f, (float)viewPort.Width / (float)viewPort.Height, 30f*.01f, 1000.0f*100f );
@@ -193,10 +193,10 @@ namespace ElementalGame
 			
 			// The camera circles the origin at radius 20 and height 5, looking at the player model
 			// standing there.
-			float xEx = (float)(20 * Math.Sin(gameScreenRotation));
-			float yEx = (float)(20 * Math.Cos(gameScreenRotation));
+			float eyeX = (float)(20 * Math.Sin(gameScreenRotation));
+			float eyeZ = (float)(20 * Math.Cos(gameScreenRotation));
 			
-			Matrix view = Matrix.CreateLookAt(new Vector3(xEx,5,yEx), new Vector3(0,5,0), Vector3.Up   );
+			Matrix view = Matrix.CreateLookAt(new Vector3(eyeX,5,eyeZ), new Vector3(0,5,0), Vector3.Up   );
 			Matrix projection = Matrix.CreatePerspectiveFieldOfView(MathHelper.Pi / 3f, (float)viewPort.Width / (float)viewPort.Height, 30f*.01f, 1000.0f*100f );
 			
 			BoundingFrustum boundingFrustum = new BoundingFrustum(view*projection);
